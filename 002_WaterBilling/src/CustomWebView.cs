@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace WaterBilling
+{
+    public class CustomWebView 
+        : WebView
+    {
+        public CustomWebView() { }
+    }
+}

@@ -1,0 +1,585 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Plugin.Connectivity;
+using WaterBilling.APIHelper;
+using WaterBilling.Configurations;
+using WaterBilling.Configurations.Models;
+using WaterBilling.Configurations.WaterBillHistoryResponse;
+using WaterBilling.Configurations.WaterBillSync;
+using WaterBilling.DependencyServices;
+using WaterBilling.LanguageResource;
+using WaterBilling.SQLiteHelper;
+using WaterBilling.Webservice.Billing;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace WaterBilling
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WaterBillHistoryPage : ContentPage
+    {
+        ObservableCollection<ConnectionSync> connectionList;
+        private IImageSaver imgSaver = DependencyService.Get<IImageSaver>();
+
+        public WaterBillHistoryPage()
+        {
+            InitializeComponent();
+            var logo = ImageHelper.GetCommonCompanyLogoStamp();
+            logoimg.Source = logo;
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            Initiate();
+        }
+
+        void Initiate()
+        {     
+            if (CrossConnectivity.Current.IsConnected)
+            {
+                FetchDataFromService();
+            }
+            else
+            {
+                Statuslbl.IsVisible = false;
+                FetchDataFromLocalDatabase();
+            }
+        }
+
+        async void FetchDataFromService()
+        {
+            try
+            {
+                #region Shared API with Web Application
+
+                Loader.ShowLoader();
+                var connectionDetails =
+                     Utilities.GetItemFromCache(string.Format("ConnectionSync.{0}", Config.ServerDatabase), "ViewConnection");
+                var request = new SyncConnectionRequest()
+                {
+                    AccountNumber = Convert.ToString(connectionDetails.AccountNumber),
+                    AccessCode = AppSetting.AccessCode,
+                    LanguageId = langsetting.locale_to_lang()
+                };
+                var res = await Service.WaterBillPaymentlstservice(request);
+
+
+                #endregion
+                if (res.StatusCode == 200)
+                {
+                    if (res.BillPaymentHistoryList != null && res.BillPaymentHistoryList[0].StatusCode == "200")
+                    {
+                        connectionList = new ObservableCollection<ConnectionSync>(res.BillPaymentHistoryList.Select(i => new ConnectionSync()
+                        {
+                            BillHistoryId = i.SpHistoryId,
+                            PeriodOfBillText = LanguageResource.LanguageResources.PeriodofBill + " :",
+                            PeriodOfBill = i.ServiceCollectionPeriodOfBillDisplayText,
+                            periodofbilllbl= LanguageResource.LanguageResources.PeriodofBill,
+                            BillAmountText =LanguageResource.LanguageResources.Total_Amount,
+                            BillAmount = i.ServicecollectionTotalAmount,
+                            billamountlbl= LanguageResource.LanguageResources.Total_Amount,
+                            BillStatusText =LanguageResource.LanguageResources.Status+" : ",
+                            StatusOfBill = i.StatusOfBillDisplay,
+                            statusofbill= LanguageResource.LanguageResources.Status,
+                            StatusColor = i.StatusOfBillColor,
+                            duedatetext=LanguageResource.LanguageResources.Due_date + " : ",
+                            DueDate = i.DueDateDisplayText,
+                            compdesclabelvisibility = (string.IsNullOrEmpty(i.ComplaintDescription)||i.ComplaintDescription==null)? false:true,
+                            demandstatus = (i.DemandStatus == 0) ? false : true,
+                            CompaintDescLbl = LanguageResource.LanguageResources.Complaint_Desc + " : ",
+                            complaintdescription = i.ComplaintDescription,
+                            displayComplaintData = !string.IsNullOrEmpty(i.ComplaintDescription),
+                            compdateLbl = LanguageResource.LanguageResources.Complaint_Date + " : ",
+                            complaintdate = (string.IsNullOrEmpty(i.ComplainOrServiceDate)) ? "-" : i.ComplainOrServiceDate,
+                            deptresponselbl=LanguageResource.LanguageResources.Departmental_response +" : ",
+                            departmentalresponse = i.DepartmentalResponse,
+                            note = "",
+                            Notelbl = LanguageResource.LanguageResources.Note + " : ",
+                            DownloadBillText = LanguageResource.LanguageResources.Download_Bill,
+                            DownloadBillPDFLink = i.BillDownloadLink,
+                            PaymentLink = Utilities.PayPortalURL + "PaymentProcess?Amount=" + i.ServicecollectionTotalAmount + "&AccountNumber=" + i.SpConnectionNumber + "&Token=" + AppSetting.AccessCode,
+                            ViewReceiptText = LanguageResource.LanguageResources.View_Receipt,
+                            ReceiptNo = i.ReceiptNo,
+                        }));
+
+                        BindingContext = connectionList;
+                        DatabaseHelper.saveOrUpdateServiceCache(string.Format("BillPaymentHistoryList.{0}", Config.ServerDatabase), "BillPaymentHistoryList", res.ToJson());
+                    }
+                    else
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.AppName, res.BillPaymentHistoryList[0].StatusDescription, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+
+                }
+                else
+                {
+                    await DisplayAlert(LanguageResource.LanguageResources.AppName, LanguageResource.LanguageResources.NoResponseMessage, LanguageResource.LanguageResources.Alert_Ok);
+
+                }
+
+                Loader.HideLoader();
+            }
+            catch (Exception ex)
+            {
+                Loader.HideLoader();
+                Debug.Write(ex);
+            }
+        }
+
+        void FetchDataFromLocalDatabase()
+        {
+            var connectionResponseDetails = DatabaseHelper.GetItemFromCache(string.Format("BillPaymentHistoryList.{0}", Config.ServerDatabase), "BillPaymentHistoryList");
+
+            var billPaymentHistoryResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<BillPaymentHistoryResponse>(connectionResponseDetails);
+
+            connectionList = new ObservableCollection<ConnectionSync>(billPaymentHistoryResponse.BillPaymentHistoryList.Select(i => new ConnectionSync()
+            {
+                BillHistoryId = i.SpHistoryId,
+                PeriodOfBillText = LanguageResource.LanguageResources.PeriodofBill + " :",
+                PeriodOfBill = i.ServiceCollectionPeriodOfBillDisplayText,
+                periodofbilllbl = LanguageResource.LanguageResources.PeriodofBill,
+                BillAmountText = LanguageResource.LanguageResources.Total_Amount,
+                BillAmount = i.ServicecollectionTotalAmount,
+                billamountlbl = LanguageResource.LanguageResources.Total_Amount,
+                BillStatusText = LanguageResource.LanguageResources.Status + " : ",
+                StatusOfBill = i.StatusOfBillDisplay,
+                statusofbill = LanguageResource.LanguageResources.Status,
+                StatusColor = i.StatusOfBillColor,
+                duedatetext = LanguageResource.LanguageResources.Due_date + " : ",
+                DueDate = i.DueDateDisplayText,
+                CompaintDescLbl = LanguageResource.LanguageResources.Complaint_Desc + " : ",
+                complaintdescription = i.ComplaintDescription,
+                compdateLbl = LanguageResource.LanguageResources.Complaint_Date + " : ",
+                complaintdate = i.ComplainOrServiceDate,
+                deptresponselbl = LanguageResource.LanguageResources.Departmental_response + " : ",
+                departmentalresponse = i.DepartmentalResponse,
+                note = "",
+                Notelbl = LanguageResource.LanguageResources.Note + " : ",
+                DownloadBillText = LanguageResource.LanguageResources.Download_Bill,
+                DownloadBillPDFLink = i.BillDownloadLink,
+                PaymentLink = Utilities.PayPortalURL + "PaymentProcess?Amount=" + i.ServicecollectionTotalAmount + "&AccountNumber=" + i.SpConnectionNumber + "&Token=" + AppSetting.AccessCode,
+                ViewReceiptText = LanguageResource.LanguageResources.View_Receipt,
+                ReceiptNo = i.ReceiptNo,
+            }));
+
+            BindingContext = connectionList;
+        }      
+
+        DataTemplate CreateBillHistoryItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var billHistoryLayout = new StackLayout();
+
+                var periodOfBillTextLabel = new Label
+                {
+                    TextColor = Color.Navy,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16,
+                    FontAttributes = FontAttributes.Bold
+                };
+                periodOfBillTextLabel.SetBinding(Label.TextProperty, "periodofbilltext");
+                Grid.SetRow(periodOfBillTextLabel, 1);
+                Grid.SetColumn(periodOfBillTextLabel, 0);
+                billHistoryLayout.Children.Add(periodOfBillTextLabel);
+
+                var periodOfBillLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16,
+                    TextColor = Color.Maroon
+                };
+                periodOfBillLabel.SetBinding(Label.TextProperty, "periodofbill");
+                Grid.SetRow(periodOfBillLabel, 1);
+                Grid.SetColumn(periodOfBillLabel, 1);
+                billHistoryLayout.Children.Add(periodOfBillLabel);
+
+                var billAmountTextLabel = new Label
+                {
+                    TextColor = Color.Navy,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16,
+                    FontAttributes = FontAttributes.Bold
+                };
+                billAmountTextLabel.SetBinding(Label.TextProperty, "billamounttext");
+                Grid.SetRow(billAmountTextLabel, 2);
+                Grid.SetColumn(billAmountTextLabel, 0);
+                billHistoryLayout.Children.Add(billAmountTextLabel);
+
+                var billAmountLabel = new Label
+                {
+                    TextColor = Color.Maroon,
+                    HorizontalOptions = LayoutOptions.Start,
+                    FontSize = 16,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                billAmountLabel.SetBinding(Label.TextProperty, "billamount");
+                Grid.SetRow(billAmountLabel, 2);
+                Grid.SetColumn(billAmountLabel, 1);
+                billHistoryLayout.Children.Add(billAmountLabel);
+
+                var billStatusTextLabel = new Label
+                {
+                    TextColor = Color.Navy,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16,
+                    FontAttributes = FontAttributes.Bold
+                };
+                billStatusTextLabel.SetBinding(Label.TextProperty, "billstatustext");
+                Grid.SetRow(billStatusTextLabel, 3);
+                Grid.SetColumn(billStatusTextLabel, 0);
+                billHistoryLayout.Children.Add(billStatusTextLabel);
+
+                var statusOfBillLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Start,
+                    FontSize = 16,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                statusOfBillLabel.SetBinding(Label.TextProperty, "statusofbill");
+                statusOfBillLabel.SetBinding(Label.TextColorProperty, "statuscolor");
+                Grid.SetRow(statusOfBillLabel, 3);
+                Grid.SetColumn(statusOfBillLabel, 1);
+                billHistoryLayout.Children.Add(statusOfBillLabel);
+
+                var dueDateTextLabel = new Label
+                {
+                    TextColor = Color.Navy,
+                    FontSize = 16,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontAttributes = FontAttributes.Bold
+                };
+                dueDateTextLabel.SetBinding(VisualElement.IsVisibleProperty, "duedatevisibility");
+                dueDateTextLabel.SetBinding(Label.TextProperty, "duedatetext");
+                Grid.SetRow(dueDateTextLabel, 4);
+                Grid.SetColumn(dueDateTextLabel, 0);
+                billHistoryLayout.Children.Add(dueDateTextLabel);
+
+                var dueDateLabel = new Label
+                {
+                    TextColor = Color.Maroon,
+                    FontSize = 16,
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                dueDateLabel.SetBinding(VisualElement.IsVisibleProperty, "duedatevisibility");
+                dueDateLabel.SetBinding(Label.TextProperty, "duedate");
+                Grid.SetRow(dueDateLabel, 4);
+                Grid.SetColumn(dueDateLabel, 1);
+                billHistoryLayout.Children.Add(dueDateLabel);
+
+                var complaintDescriptionTextLabel = new Label
+                {
+                    Text = "Complaint Description :   ",
+                    FontSize = 16,
+                    TextColor = Color.Navy,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontAttributes = FontAttributes.Bold
+                };
+                complaintDescriptionTextLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                Grid.SetRow(complaintDescriptionTextLabel, 5);
+                Grid.SetColumn(complaintDescriptionTextLabel, 0);
+                billHistoryLayout.Children.Add(complaintDescriptionTextLabel);
+
+                var complaintDescriptionLabel = new Label
+                {
+                    FontSize = 16,
+                    TextColor = Color.Maroon,
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                complaintDescriptionLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                complaintDescriptionLabel.SetBinding(Label.TextProperty, "complaintdescription");
+                Grid.SetRow(complaintDescriptionLabel, 5);
+                Grid.SetColumn(complaintDescriptionLabel, 1);
+                billHistoryLayout.Children.Add(complaintDescriptionLabel);
+
+                var complaintDateTextLabel = new Label
+                {
+                    Text = "Complaint Date :   ",
+                    TextColor = Color.Navy,
+                    FontSize = 16,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontAttributes = FontAttributes.Bold
+                };
+                complaintDateTextLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                Grid.SetRow(complaintDateTextLabel, 6);
+                Grid.SetColumn(complaintDateTextLabel, 0);
+                billHistoryLayout.Children.Add(complaintDateTextLabel);
+
+                var complaintDateLabel = new Label
+                {
+                    TextColor = Color.Maroon,
+                    FontSize = 16,
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                complaintDateLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                complaintDateLabel.SetBinding(Label.TextProperty, "complaintdate");
+                Grid.SetRow(complaintDateLabel, 6);
+                Grid.SetColumn(complaintDateLabel, 1);
+                billHistoryLayout.Children.Add(complaintDateLabel);
+
+                var departmentalResponseTextLabel = new Label
+                {
+                    Text = "Departmental Response :   ",
+                    TextColor = Color.Navy,
+                    FontSize = 16,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontAttributes = FontAttributes.Bold
+                };
+                departmentalResponseTextLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                Grid.SetRow(departmentalResponseTextLabel, 7);
+                Grid.SetColumn(departmentalResponseTextLabel, 0);
+                billHistoryLayout.Children.Add(departmentalResponseTextLabel);
+
+                var departmentalResponseLabel = new Label
+                {
+                    TextColor = Color.Maroon,
+                    FontSize = 16,
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start
+                };
+                departmentalResponseLabel.SetBinding(VisualElement.IsVisibleProperty, "compdesclabelvisibility");
+                departmentalResponseLabel.SetBinding(Label.TextProperty, "departmentalresponse");
+                Grid.SetRow(departmentalResponseLabel, 7);
+                Grid.SetColumn(departmentalResponseLabel, 1);
+                billHistoryLayout.Children.Add(departmentalResponseLabel);
+
+                var noteTextLabel = new Label
+                {
+                    Text = "",
+                    TextColor = Color.Navy,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16,
+                    FontAttributes = FontAttributes.Bold
+                };
+                Grid.SetRow(noteTextLabel, 8);
+                Grid.SetColumn(noteTextLabel, 0);
+                billHistoryLayout.Children.Add(noteTextLabel);
+
+                var noteLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Start,
+                    HorizontalTextAlignment = TextAlignment.Start,
+                    FontSize = 16
+                };
+                Grid.SetRow(noteLabel, 8);
+                Grid.SetColumn(noteLabel, 1);
+                billHistoryLayout.Children.Add(noteLabel);
+
+                var btn_downaloadbill = new Button
+                {
+                    StyleId = "btn_downaloadbill",
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    ImageSource = "downloadgrey.png",
+                    TextColor = Color.White,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = 16,
+                    BackgroundColor = Color.FromHex("#0085B2")
+                };
+                Grid.SetRow(btn_downaloadbill, 9);
+                Grid.SetColumnSpan(btn_downaloadbill, 4);
+                btn_downaloadbill.SetBinding(VisualElement.IsVisibleProperty, "btnDownloadBillvisibility");
+                btn_downaloadbill.SetBinding(Button.TextProperty, "DownloadBillText");
+                btn_downaloadbill.SetBinding(Button.CommandParameterProperty, "billperiodid");
+                btn_downaloadbill.Clicked += btn_downaloadbill_Clicked;
+                billHistoryLayout.Children.Add(btn_downaloadbill);
+
+                var btn_pay = new Button
+                {
+                    StyleId = "btn_pay",
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    ImageSource = "ic_rupeewhite.png",
+                    Text = "Pay Bill",
+                    TextColor = Color.White,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = 16,
+                    BackgroundColor = Color.FromHex("#0085B2")
+                };
+                Grid.SetRow(btn_pay, 10);
+                Grid.SetColumnSpan(btn_pay, 4);
+                btn_pay.SetBinding(Button.CommandParameterProperty, "statuscode");
+                btn_pay.Clicked += btn_pay_Clicked;
+                btn_pay.SetBinding(VisualElement.IsVisibleProperty, "btnpaybillvisibility");
+                billHistoryLayout.Children.Add(btn_pay);
+
+                var btn_viewreceipt = new Button
+                {
+                    StyleId = "btn_viewreceipt",
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    ImageSource = "ic_viewaccounts1x.png",
+                    TextColor = Color.White,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = 16,
+                    BackgroundColor = Color.FromHex("#0085B2")
+                };
+                Grid.SetRow(btn_viewreceipt, 11);
+                Grid.SetColumnSpan(btn_viewreceipt, 4);
+                btn_viewreceipt.SetBinding(Button.TextProperty, "ViewReceiptText");
+                btn_viewreceipt.SetBinding(Button.CommandParameterProperty, "billperiodid");
+                btn_viewreceipt.Clicked += btn_viewreceipt_Clicked;
+                btn_viewreceipt.SetBinding(VisualElement.IsVisibleProperty, "btnviewreceiptvisibility");
+                billHistoryLayout.Children.Add(btn_viewreceipt);
+
+                var billHistoryFrame = new Frame
+                {
+                    VerticalOptions = LayoutOptions.StartAndExpand,
+                    Margin = new Thickness(5, 10, 5, 10),
+                    HasShadow = false,
+                    CornerRadius = 20,
+                    BackgroundColor = Color.White,
+                    BorderColor = Color.Navy,
+                    Content = billHistoryLayout
+                };
+
+                return new ViewCell { View = billHistoryFrame };
+            });
+        }
+                
+
+        public async void btn_downaloadbill_Clicked(object sender, System.EventArgs e)
+        {
+            var selecteditem = (Button)sender;
+            var billperiodid = selecteditem.CommandParameter.ToString();
+            var list = connectionList.Where(x => x.BillHistoryId == billperiodid);
+
+            foreach (var item in list)
+            {
+                var connectionDetails =
+                       Utilities.GetItemFromCache(string.Format("ConnectionSync.{0}", Config.ServerDatabase), "ViewConnection");
+
+
+                if (!string.IsNullOrEmpty(item.DownloadBillPDFLink))
+                {
+                    try
+                    {
+
+                        var data = @item.DownloadBillPDFLink;
+                        await DownloadFile(data);
+                    }
+                    catch (ArgumentNullException anex)
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                }
+                else
+                {
+                    await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.FunctionNotAvailableMessage, LanguageResource.LanguageResources.Alert_Ok);
+                }
+
+            }
+        }
+        public async void btn_viewreceipt_Clicked(object sender, System.EventArgs e)
+        {
+            var selecteditem = (Button)sender;
+            var billperiodid = selecteditem.CommandParameter.ToString();
+            var list = connectionList.Where(x => x.BillHistoryId == billperiodid);
+
+            foreach (var item in list)
+            {
+                var connectionDetails =
+                       Utilities.GetItemFromCache(string.Format("ConnectionSync.{0}", Config.ServerDatabase), "ViewConnection");
+
+
+                if (!string.IsNullOrEmpty(item.ReceiptNo))
+                {
+                    
+                    try
+                    {
+                        OpenReceiptRequest receiptRequest = new OpenReceiptRequest();
+                        receiptRequest.ReceiptNo = item.ReceiptNo;
+                        var resZ = await Service.GetTransactionPdfLink(receiptRequest);
+                        
+                        var data = resZ.pdfLink;
+
+                        await DownloadFile(data);
+                    }
+                    catch (ArgumentNullException anex)
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                }
+                else
+                {
+                    await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.FunctionNotAvailableMessage, LanguageResource.LanguageResources.Alert_Ok);
+                }
+            }
+        }
+         public async void btn_pay_Clicked(object sender, System.EventArgs e)
+        {
+            var selecteditem = (Button)sender;
+            var statuscode = selecteditem.CommandParameter.ToString();
+            if(statuscode == "2622")
+            {
+                await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.Paymentmessage, LanguageResource.LanguageResources.Alert_Ok);
+            }
+            else
+            {
+                await Navigation.PushAsync(new PaymentWebviewPage());
+
+            }
+           
+        }
+
+        public async Task DownloadFile(string uri)
+        {
+            try
+            {
+                if (uri.Contains(".pdf"))
+                {
+                    var file = await Service.getPDFFile(uri);
+                    
+                    var folderpath = Path.Combine(Utilities.GetDocumentStorage(), "BillingPDF");
+                    var filename = DependencyService.Get<IImageSaver>().SavePDF(file, folderpath, "Billing.pdf");
+
+                    if (System.IO.File.Exists(filename))
+                    {
+                        await Launcher.OpenAsync(new OpenFileRequest()
+                        {
+                            File = new ReadOnlyFile(filename)
+                        });
+                    }
+                    else
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        await Browser.OpenAsync(uri, BrowserLaunchMode.External);
+                    }
+                    catch(Exception ex)
+                    {
+                        await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+                    }
+                   
+                }
+
+            }
+            catch (Exception e)
+            {
+                await DisplayAlert(LanguageResource.LanguageResources.Alert_Message, LanguageResource.LanguageResources.TryAgainMessage, LanguageResource.LanguageResources.Alert_Ok);
+            }
+        }
+
+
+    }
+}
