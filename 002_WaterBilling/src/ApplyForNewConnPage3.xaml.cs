@@ -234,7 +234,7 @@ namespace WaterBilling
                     "FlushingDist='" + EscapeSql(entry_flushingdistance.Text) + "'," +
                     "ExistingFitting='" + EscapeSql(entry_existingfitting.Text) + "'," +
                     string.Format("PinCode='{0}', CorrespondenceAddress='{1}', DivisionId='{2}', SubDivid='{3}', ipaddress='{4}'"
-                    , EscapeSql(entry_pincode.Text), EscapeSql(entry_address.Text), EscapeSql(divisonid), EscapeSql(subdivisonid), EscapeSql(App.GetIPAddress()));
+                    , EscapeSql(entry_pincode.Text), EscapeSql(entry_address.Text), EscapeSql(divisonid), EscapeSql(subdivisonid), EscapeSql(await App.GetIPAddress()));
                 applyForNewConnectionDatabase.UpdateCustomquery(q);
                 Application.Current.MainPage = new NavigationPage(new ApplyForNewConnPage4())
                 {

@@ -1,10 +1,8 @@
-using NetworkLib;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace WaterBilling
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InstantPayPage : ContentPage
     {
         private DataTemplate CreateAccountTemplate()

@@ -7,7 +7,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using System.Web.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Plugin.Media;

@@ -44,6 +44,7 @@ namespace WaterBilling
                     "case  when periodofbill like '%Paid Advance%' then 'false' else 'true' end btnDownloadBillvisibility, " +
                 "case when duedate  <> '' then 'true' else 'false' end duedatevisibility, " +
                 "case statuscode when '0' then 'true' when '' then 'true' else 'false' end btnpaybillvisibility, " +
+                "case ifnull(complaintdescription,'') when ''  then 'false' else 'true' end compdesclabelvisibility, " +
                 "'" + App.GetLabelByKey("periodofbill") + "' as periodofbilltext,'" + App.GetLabelByKey("billamount") + "' as billamounttext,'" + App.GetLabelByKey("DueDate") + "' as duedatetext," +
                 "'" + App.GetLabelByKey("billstatus") + "' as billstatustext, '" + App.GetLabelByKey("DownloadBill") + "' as DownloadBillText, '" + App.GetLabelByKey("ViewReceipt") + "' as ViewReceiptText " +
                 " from billHist WHERE onlineaccountno ='" + (accno ?? "").Replace("'", "''") + "'";
@@ -55,11 +56,7 @@ namespace WaterBilling
                 {
                     DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("Close"));
                     DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc") + accno, App.GetLabelByKey("Close"));
-                    Application.Current.MainPage = new NavigationPage(new UserTabbedPage(new DashBoardPage()))
-                    {
-                        BarBackgroundColor = Color.FromHex("#2196f3"),
-                        BarTextColor = Color.WhiteSmoke
-                    };
+                    Device.BeginInvokeOnMainThread(App.sethomeclickonInstantpages);
                 }
             }
         }

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 namespace WaterBilling
 {
-	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class InstantPayPage : ContentPage
 	{
 		private static DataTemplate CreateOfficeTemplate()

@@ -12,11 +12,6 @@ namespace WaterBilling
 {
     public partial class InstantPayPage : ContentPage
     {
-        private static string EscapeSql(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
         private async Task GetBillDetails()
         {
             Loading_activity.IsVisible = true;
@@ -222,6 +217,7 @@ namespace WaterBilling
             {
 
                 await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
+                Loading_activity.IsVisible = false;
             }
 
         }

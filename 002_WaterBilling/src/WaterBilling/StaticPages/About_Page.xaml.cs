@@ -111,7 +111,7 @@ namespace WaterBilling
                 }
             }
         }
-        async Task GetBRITEVIADivisons()
+        async Task GetIPHDivisons()
         {
             Loading_activity.IsVisible = true;
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchjsv");
@@ -141,19 +141,19 @@ namespace WaterBilling
                                     if (x.Key == "getiphdivisions")
                                     {
                                         var Data = x.Value;
-                                        DivisonDatabase.DeleteBRITEVIADivison();
-                                        BRITEVIADivison divison = new BRITEVIADivison();
+                                        DivisonDatabase.DeleteIPHDivison();
+                                        IPHDivison divison = new IPHDivison();
                                         foreach (var resp in Data)
                                         {
                                             divison.officeid = App.Decrypt(resp["officeid"].ToString());
                                             divison.officename = App.Decrypt(resp["officename"].ToString());
-                                            DivisonDatabase.AddBRITEVIADivison(divison);
+                                            DivisonDatabase.AddIPHDivison(divison);
                                         }
                                     }
                                 }
                             }
                         }
-                        briteViaDivisonslist = DivisonDatabase.GetBRITEVIADivison("Select * from BRITEVIADivison where  officename !='' order by officename ASC").ToList();
+                        iPHDivisonslist = DivisonDatabase.GetIPHDivison("Select * from IPHDivison where  officename !='' order by officename ASC").ToList();
                         Loading_activity.IsVisible = false;
 
                     }
@@ -190,7 +190,7 @@ namespace WaterBilling
                 Loading_activity.IsVisible = false;
             }
         }
-        async Task GetBRITEVIASubDivisons(String divid)
+        async Task GetIPHSubDivisons(String divid)
         {
             Loading_activity.IsVisible = true;
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchjsvsub");
@@ -222,20 +222,20 @@ namespace WaterBilling
                                     if (x.Key == "getiphsubdivisions")
                                     {
                                         var Data = x.Value;
-                                        subDivisonDatabase.DeleteBRITEVIASubDivison();
-                                        BRITEVIASubDivison subDivison = new BRITEVIASubDivison();
+                                        subDivisonDatabase.DeleteIPHSubDivison();
+                                        IPHSubDivison subDivison = new IPHSubDivison();
                                         foreach (var resp in Data)
                                         {
                                             subDivison.officeid = App.Decrypt(resp["officeid"].ToString());
                                             subDivison.officename = App.Decrypt(resp["officename"].ToString());
-                                            subDivisonDatabase.AddBRITEVIASubDivison(subDivison);
+                                            subDivisonDatabase.AddIPHSubDivison(subDivison);
                                         }
                                     }
                                 }
                             }
                         }
-                        briteViaSubDivisonsList = subDivisonDatabase.GetBRITEVIASubDivison("Select * from BRITEVIASubDivison order by officename ASC").ToList();
-                        picker_subdivison.ItemsSource = briteViaSubDivisonsList;
+                        iPHSubDivisonsList = subDivisonDatabase.GetIPHSubDivison("Select * from IPHSubDivison order by officename ASC").ToList();
+                        picker_subdivison.ItemsSource = iPHSubDivisonsList;
                         picker_subdivison.ItemDisplayBinding = new Binding("officename");
                         picker_subdivison.SelectedIndex = 0;
                         Loading_activity.IsVisible = false;

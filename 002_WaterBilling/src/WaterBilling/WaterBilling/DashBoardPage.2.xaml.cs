@@ -7,7 +7,6 @@ using Plugin.Media.Abstractions;
 
 namespace WaterBilling
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashBoardPage : ContentPage
     {
         // Builds the cell shown for each linked account in the dashboard list.

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace WaterBilling
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashBoardPage : ContentPage
     {
         private DashBoardPage title_dashboard;
@@ -50,11 +49,6 @@ namespace WaterBilling
         private Editor editor_complaint;
         private Button PopupBtn_cancelcomplaint;
         private Button PopupBtn_raisecomplaint;
-
-        public DashBoardPage()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -250,7 +244,7 @@ namespace WaterBilling
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
             listView_accountdetails.ItemTapped += listView_accountdetails_ItemTapped;
-            listView_accountdetails.ItemTemplate = new DataTemplate(LoadAccountDetailsTemplate);
+            listView_accountdetails.ItemTemplate = new DataTemplate(LoadAccountTemplate);
             contentStack.Children.Add(listView_accountdetails);
 
             mainStack.Children.Add(contentStack);

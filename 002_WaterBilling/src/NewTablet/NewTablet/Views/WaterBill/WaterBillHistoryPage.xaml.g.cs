@@ -4,6 +4,26 @@ using iOSPage = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace WaterBilling {
     public partial class WaterBillHistoryPage : ContentPage {
+        private Label lbl_appname;
+        private Label lbl_depttname;
+        private StackLayout Custom_Navigation;
+        private Label lbl_accountnohead;
+        private Label lbl_accountno;
+        private ListView listView_waterbillhistory;
+        private Label Lbl_PleaseWait;
+        private ContentView Loading_activity;
+        private Label lbl_popuppaymentinfohead;
+        private Label lbl_popuppaymentinfo;
+        private Label Lbl_ReceiptNo;
+        private Label Lbl_Name;
+        private Label Lbl_Amount;
+        private Label Lbl_Amountpaid;
+        private Label Lbl_Period;
+        private Label Lbl_banktransactionno;
+        private Label Lbl_dateofpayment;
+        private Button btn_close;
+        private ContentView popup_paymentdetails;
+
         private void InitializeComponent() {
             var accentColor = Color.FromRgb(0, 133, 178);
             var overlayColor = Color.FromRgba(128, 128, 128, 192);

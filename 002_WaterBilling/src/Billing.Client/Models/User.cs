@@ -1,0 +1,8 @@
+namespace Billing.Client.Models
+{
+    public class User
+    {
+        public string Id { get; set; }
+        public string UserName { get; set; }
+    }
+}

@@ -1,0 +1,63 @@
+// Stand-in for Xam.Plugin.Media (the real package is not served here): a camera that "takes" the image file named by WATERBILLING_CAMERA_IMAGE (default camera.jpg beside this assembly).
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace Plugin.Media.Abstractions
+{
+    public enum PhotoSize { Small, Medium, Large, Full, Custom, MaxWidthHeight }
+    public enum CameraDevice { Rear, Front }
+
+    public class StoreCameraMediaOptions
+    {
+        public string Directory { get; set; }
+        public string Name { get; set; }
+        public bool SaveToAlbum { get; set; }
+        public int CompressionQuality { get; set; } = 100;
+        public int CustomPhotoSize { get; set; } = 100;
+        public PhotoSize PhotoSize { get; set; }
+        public int? MaxWidthHeight { get; set; }
+        public CameraDevice DefaultCamera { get; set; }
+        public bool SaveMetaData { get; set; } = true;
+    }
+
+    public class MediaFile : IDisposable
+    {
+        public MediaFile(string path) => Path = path;
+        public string Path { get; }
+        public Stream GetStream() => File.OpenRead(Path);
+        public void Dispose() { }
+    }
+
+    public interface IMedia
+    {
+        Task<bool> Initialize();
+        bool IsCameraAvailable { get; }
+        bool IsTakePhotoSupported { get; }
+        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
+    }
+}
+
+namespace Plugin.Media
+{
+    public static class CrossMedia
+    {
+        public static IMedia Current { get; } = new Camera();
+
+        sealed class Camera : IMedia
+        {
+            public Task<bool> Initialize() => Task.FromResult(true);
+            public bool IsCameraAvailable => true;
+            public bool IsTakePhotoSupported => true;
+            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
+            {
+                var file = Environment.GetEnvironmentVariable("WATERBILLING_CAMERA_IMAGE");
+                if (string.IsNullOrEmpty(file))
+                    file = Path.Combine(Path.GetDirectoryName(typeof(CrossMedia).Assembly.Location), "camera.jpg");
+                return Task.FromResult(new MediaFile(Path.GetFullPath(file)));
+            }
+        }
+    }
+}

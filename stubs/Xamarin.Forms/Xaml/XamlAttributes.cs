@@ -1,0 +1,36 @@
+// Stand-in for Xamarin.Forms' XAML loader (Xamarin.Forms.Xaml): the attributes and exception that pages and generated code use.
+using System;
+
+namespace Xamarin.Forms.Xaml
+{
+    [Flags]
+    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public sealed class XamlCompilationAttribute : Attribute
+    {
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
+        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public sealed class XamlFilePathAttribute : Attribute
+    {
+        public XamlFilePathAttribute(string filePath = "") => FilePath = filePath;
+        public string FilePath { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class XamlResourceIdAttribute : Attribute
+    {
+        public XamlResourceIdAttribute(string resourceId, string path, Type type) { ResourceId = resourceId; Path = path; Type = type; }
+        public string ResourceId { get; set; }
+        public string Path { get; set; }
+        public Type Type { get; set; }
+    }
+
+    public class XamlParseException : Exception
+    {
+        public XamlParseException(string message, Exception innerException = null) : base(message, innerException) { }
+    }
+}
