@@ -1,3 +1,4 @@
+// Stand-in for the water supply department's web service: the endpoints, answering from the in-memory store.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,3 +1,4 @@
+// Stand-in for the water supply department's web service: its data (seeded from seed.json) held in memory.
 using System.Collections.Generic;
 
 namespace WaterBillingService

@@ -1,3 +1,4 @@
+// Stand-in for the water supply department's web service: the cipher, the form bodies the app posts and the JSON answers it reads.
 using System;
 using System.Collections.Generic;
 using System.IO;
