@@ -107,6 +107,8 @@ namespace Phone
                     Act(p, $"picker {p.Title}: " + string.Join(" | ", p.Items.Select((s, i) => i == p.SelectedIndex ? $"*{i} {s}*" : $"{i} {s}")),
                         s => p.SelectedIndex = int.Parse(s ?? throw new ArgumentException("pick with: N i")), indent);
                     return;
+                case Image im when im.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer t:
+                    Act(im, "tap: image: " + File(im.Source), _ => t.SendTapped(im), indent); return;
                 case Image im: sb.AppendLine(indent + "image: " + File(im.Source)); return;
                 case WebView w: sb.AppendLine(indent + "web: " + (w.Source as UrlWebViewSource)?.Url); return;
                 case ListView lv:
