@@ -193,6 +193,8 @@ namespace WaterBilling
 
         public static async Task GetLocation()
         {
+            Latitude = Longitude = 0;
+            Accuracy = null;
             Location location = await Geolocation.GetLocationAsync() ?? throw new InvalidOperationException(GetLabelByKey("unablefetchlocation"));
             Latitude = location.Latitude;
             Longitude = location.Longitude;
