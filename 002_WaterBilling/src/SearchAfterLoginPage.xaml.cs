@@ -72,7 +72,7 @@ namespace WaterBilling
                             await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("minname"), App.GetLabelByKey("Close"));
                             entry_onlineaccountno.Text = null;
                             entry_conmobnumber.Text = null;
-                            subdivisonid = iPHSubDivisonsList.ElementAt(picker_subdivison.SelectedIndex).officeid;
+                            subdivisonid = iPHSubDivisonsList?.ElementAtOrDefault(picker_subdivison.SelectedIndex)?.officeid;
 
                             return false;
                         }
