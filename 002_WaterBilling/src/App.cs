@@ -56,7 +56,6 @@ namespace WaterBilling
 
         static NavigationPage Home(Func<Page> guestHome)
         {
-            CurrentTabpageIndex = 0;
             bool signedin = new UserMasterDatabase().GetUserMaster("Select * from UserMaster").Any();
             return new NavigationPage(signedin ? new UserTabbedPage(new DashBoardPage()) : guestHome())
             {

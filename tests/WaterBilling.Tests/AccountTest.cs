@@ -17,7 +17,6 @@ namespace WaterBilling.Tests
         public void SignInOpensTheDashboardAndTheNextStartSkipsSignIn()
         {
             Start();
-            App.CurrentTabpageIndex = 1;
             Tap("button: Login");
             Tap("Enter Mobile Number", "9816000001");
             Tap("Confirm Mobile Number", "9816000001");

@@ -31,6 +31,7 @@ namespace WaterBilling
             Children.Add(new AboutPage());
 
             CurrentPage = Children[App.CurrentTabpageIndex];
+            App.CurrentTabpageIndex = 0;
         }
 
         private async void ToolbarItem_Clicked(object sender, EventArgs e)

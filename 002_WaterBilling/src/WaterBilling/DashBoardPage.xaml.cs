@@ -137,7 +137,6 @@ namespace WaterBilling
             lbl_PleaseWait.Text = App.GetLabelByKey("Refreshing");
             await App.GetDetailsByMobileNo(mobno);
             Loading_activity.IsVisible = false;
-            App.CurrentTabpageIndex = 0;
             Application.Current.MainPage = new NavigationPage(new UserTabbedPage(new DashBoardPage()))
             {
                 BarBackgroundColor = Color.FromHex("#2196f3"),

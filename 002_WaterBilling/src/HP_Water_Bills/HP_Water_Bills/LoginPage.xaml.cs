@@ -51,7 +51,6 @@ namespace WaterBilling
                         item.MobileNo = Entry_regconfirmMobileNo.Text.ToString();
                         item.islogin = "Y";
                         userMasterDatabase.AddUserMaster(item);
-                        App.CurrentTabpageIndex = 0;
                         App.Current.MainPage = new NavigationPage(new UserTabbedPage(new DashBoardPage()))
                         {
                             BarBackgroundColor = Color.FromHex("#2196f3"),

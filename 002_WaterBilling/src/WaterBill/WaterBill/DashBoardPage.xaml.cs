@@ -208,7 +208,6 @@ namespace WaterBilling
                                             lbl_PleaseWait.Text = App.GetLabelByKey("updccdtls");
                                             await App.GetDetailsByMobileNo(savedmobno);
                                             Loading_activity.IsVisible = false;
-                                            App.CurrentTabpageIndex = 0;
                                             Application.Current.MainPage = new NavigationPage(new UserTabbedPage(new DashBoardPage())) { BarBackgroundColor = Color.FromHex("#2196f3"), BarTextColor = Color.WhiteSmoke };
                                         }
                                         else
