@@ -12,7 +12,6 @@ namespace Plugin.Media.Abstractions
 
     public class StoreCameraMediaOptions
     {
-        public string Directory { get; set; }
         public string Name { get; set; }
         public bool SaveToAlbum { get; set; }
         public int CompressionQuality { get; set; } = 100;
@@ -23,17 +22,15 @@ namespace Plugin.Media.Abstractions
         public bool SaveMetaData { get; set; } = true;
     }
 
-    public class MediaFile : IDisposable
+    public class MediaFile
     {
         public MediaFile(string path) => Path = path;
         public string Path { get; }
         public Stream GetStream() => File.OpenRead(Path);
-        public void Dispose() { }
     }
 
     public interface IMedia
     {
-        Task<bool> Initialize();
         bool IsCameraAvailable { get; }
         bool IsTakePhotoSupported { get; }
         Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
@@ -48,7 +45,6 @@ namespace Plugin.Media
 
         sealed class Camera : IMedia
         {
-            public Task<bool> Initialize() => Task.FromResult(true);
             public bool IsCameraAvailable => true;
             public bool IsTakePhotoSupported => true;
             public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)

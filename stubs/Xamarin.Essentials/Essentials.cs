@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials (the real package is not served here): network state, clipboard, version tracking, launcher, browser, file picker, GPS.
+// Stand-in for Xamarin.Essentials (the real package is not served here): network state, clipboard, version tracking, launcher, file picker, GPS.
 using System;
 using System.IO;
 using System.Linq;
@@ -38,28 +38,17 @@ namespace Xamarin.Essentials
     public static class Launcher
     {
         public static event Action<string> Opened;
-        internal static Task Open(string uri) { Opened?.Invoke(uri); return Task.CompletedTask; }
-        public static Task OpenAsync(string uri) => Open(uri);
-        public static Task OpenAsync(Uri uri) => Open(uri.OriginalString);
-        public static Task OpenAsync(OpenFileRequest request) => Open(request.File.FullPath);
+        public static Task OpenAsync(string uri) { Opened?.Invoke(uri); return Task.CompletedTask; }
+        public static Task OpenAsync(Uri uri) => OpenAsync(uri.OriginalString);
     }
 
-    public enum BrowserLaunchMode { SystemPreferred, External }
-    public static class Browser
+    public class FileResult
     {
-        public static Task OpenAsync(string uri, BrowserLaunchMode mode) => Launcher.Open(uri);
-    }
-
-    public class FileBase
-    {
-        public FileBase(string fullPath) => FullPath = fullPath;
+        public FileResult(string fullPath) => FullPath = fullPath;
         public string FullPath { get; }
         public string FileName => Path.GetFileName(FullPath);
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
-    public class ReadOnlyFile : FileBase { public ReadOnlyFile(string fullPath) : base(fullPath) { } }
-    public class FileResult : FileBase { public FileResult(string fullPath) : base(fullPath) { } }
-    public class OpenFileRequest { public ReadOnlyFile File { get; set; } }
 
     public class PickOptions { public static PickOptions Default => new PickOptions(); }
     public static class FilePicker
@@ -77,18 +66,9 @@ namespace Xamarin.Essentials
         public double Longitude { get; set; }
         public double? Accuracy { get; set; }
     }
-    public enum GeolocationAccuracy { Default, Lowest, Low, Medium, High, Best }
-    public class GeolocationRequest
-    {
-        public GeolocationRequest(GeolocationAccuracy accuracy = GeolocationAccuracy.Default, TimeSpan timeout = default) { }
-    }
-    public class FeatureNotSupportedException : Exception { }
-    public class FeatureNotEnabledException : Exception { }
-    public class PermissionException : Exception { }
     public static class Geolocation
     {
-        public static Task<Location> GetLastKnownLocationAsync() => GetLocationAsync();
-        public static Task<Location> GetLocationAsync(GeolocationRequest request = null)
+        public static Task<Location> GetLocationAsync()
         {
             var p = (Environment.GetEnvironmentVariable("WATERBILLING_GPS") ?? "31.1048,77.1734,10").Split(',')
                 .Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
