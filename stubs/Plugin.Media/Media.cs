@@ -1,14 +1,13 @@
 // Stand-in for Xam.Plugin.Media (the real package is not served here): a camera that "takes" the image file named by WATERBILLING_CAMERA_IMAGE (default camera.jpg beside this assembly).
 using System;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 
 namespace Plugin.Media.Abstractions
 {
-    public enum PhotoSize { Small, Medium, Large, Full, Custom, MaxWidthHeight }
-    public enum CameraDevice { Rear, Front }
+    public enum PhotoSize { Small, Custom }
+    public enum CameraDevice { Rear }
 
     public class StoreCameraMediaOptions
     {
@@ -33,7 +32,7 @@ namespace Plugin.Media.Abstractions
     {
         bool IsCameraAvailable { get; }
         bool IsTakePhotoSupported { get; }
-        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
+        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options);
     }
 }
 
@@ -47,7 +46,7 @@ namespace Plugin.Media
         {
             public bool IsCameraAvailable => true;
             public bool IsTakePhotoSupported => true;
-            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
+            public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
             {
                 var file = Environment.GetEnvironmentVariable("WATERBILLING_CAMERA_IMAGE");
                 if (string.IsNullOrEmpty(file))

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Internet }
 
     public static class Connectivity
     {
@@ -53,7 +53,7 @@ namespace Xamarin.Essentials
     public class PickOptions { public static PickOptions Default => new PickOptions(); }
     public static class FilePicker
     {
-        public static Task<FileResult> PickAsync(PickOptions options = null)
+        public static Task<FileResult> PickAsync(PickOptions options)
         {
             var file = Environment.GetEnvironmentVariable("WATERBILLING_PICK_FILE");
             return Task.FromResult(string.IsNullOrEmpty(file) ? null : new FileResult(Path.GetFullPath(file)));

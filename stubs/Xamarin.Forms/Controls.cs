@@ -10,8 +10,8 @@ namespace Xamarin.Forms
 {
     public class Label : View
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create<string>(nameof(Text), typeof(Label));
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create<Color>(nameof(TextColor), typeof(Label));
+        public static readonly BindableProperty TextProperty = BindableProperty.Create<string>();
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create<Color>();
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -29,8 +29,8 @@ namespace Xamarin.Forms
 
     public class Button : View
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create<string>(nameof(Text), typeof(Button));
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create<object>(nameof(CommandParameter), typeof(Button));
+        public static readonly BindableProperty TextProperty = BindableProperty.Create<string>();
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create<object>();
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
@@ -52,8 +52,8 @@ namespace Xamarin.Forms
 
     public class ImageButton : View
     {
-        public static readonly BindableProperty SourceProperty = BindableProperty.Create<ImageSource>(nameof(Source), typeof(ImageButton));
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create<object>(nameof(CommandParameter), typeof(ImageButton));
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create<ImageSource>();
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create<object>();
 
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
@@ -104,10 +104,8 @@ namespace Xamarin.Forms
             {
                 if (text == value)
                     return;
-                var old = text;
                 text = value;
-                OnPropertyChanged();
-                TextChanged?.Invoke(this, new TextChangedEventArgs(old, value));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
             }
         }
 
@@ -148,7 +146,6 @@ namespace Xamarin.Forms
 
         public string Title { get; set; }
         public IList<string> Items => items;
-        public object SelectedItem { get; private set; }
 
         public IList ItemsSource
         {
@@ -168,11 +165,9 @@ namespace Xamarin.Forms
             set
             {
                 value = Math.Clamp(value, -1, items.Count - 1);
-                SelectedItem = value < 0 ? null : itemsSource != null ? itemsSource[value] : items[value];
                 if (selectedIndex == value)
                     return;
                 selectedIndex = value;
-                OnPropertyChanged();
                 SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -215,7 +210,6 @@ namespace Xamarin.Forms
                         if (other != this && other.GroupName == GroupName)
                             other.IsChecked = false;
                 }
-                OnPropertyChanged();
                 CheckedChanged?.Invoke(this, new CheckedChangedEventArgs(value));
             }
         }
@@ -253,7 +247,6 @@ namespace Xamarin.Forms
 
         public DataTemplate() { }
         public DataTemplate(Func<object> loadTemplate) { this.loadTemplate = loadTemplate; }
-        public DataTemplate(Type type) { loadTemplate = () => Activator.CreateInstance(type); }
 
         Func<object> IDataTemplate.LoadTemplate { get => loadTemplate; set => loadTemplate = value; }
 
@@ -286,9 +279,9 @@ namespace Xamarin.Forms
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
 
-        public void NotifyRowTapped(int index, Cell cell = null)
+        public void NotifyRowTapped(int index)
         {
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, cells[index].BindingContext, index));
+            ItemTapped?.Invoke(this, new ItemTappedEventArgs(cells[index].BindingContext));
         }
 
         void BuildCells()
@@ -310,7 +303,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class MenuItem : Element
+    public class ToolbarItem : Element
     {
         public string Text { get; set; }
         public ImageSource IconImageSource { get; set; }
@@ -318,10 +311,6 @@ namespace Xamarin.Forms
         public event EventHandler Clicked;
 
         public void Activate() => Clicked?.Invoke(this, EventArgs.Empty);
-    }
-
-    public class ToolbarItem : MenuItem
-    {
     }
 
     public class WebView : View
@@ -334,14 +323,10 @@ namespace Xamarin.Forms
             set
             {
                 source = value;
-                OnPropertyChanged();
-                var url = (value as UrlWebViewSource)?.Url;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, value, url);
-                    Navigating?.Invoke(this, navigating);
-                    if (!navigating.Cancel)
-                        Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, value, url, WebNavigationResult.Success));
+                    Navigating?.Invoke(this, new WebNavigatingEventArgs());
+                    Navigated?.Invoke(this, new WebNavigatedEventArgs());
                 });
             }
         }

@@ -2,35 +2,23 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-    public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-
     public sealed class BindableProperty
     {
-        internal readonly BindingPropertyChangedDelegate Changed;
-
-        BindableProperty(string name, Type type, Type owner, object defaultValue, BindingPropertyChangedDelegate changed)
+        BindableProperty(Type type, object defaultValue)
         {
-            PropertyName = name;
             ReturnType = type;
-            DeclaringType = owner;
             DefaultValue = defaultValue ?? (type.IsValueType ? Activator.CreateInstance(type) : null);
-            Changed = changed;
         }
 
-        public string PropertyName { get; }
         public Type ReturnType { get; }
-        public Type DeclaringType { get; }
         public object DefaultValue { get; }
 
-        internal static BindableProperty Create<T>(string name, Type owner, object defaultValue = null, BindingPropertyChangedDelegate changed = null)
-            => new BindableProperty(name, typeof(T), owner, defaultValue, changed);
+        internal static BindableProperty Create<T>(object defaultValue = null) => new BindableProperty(typeof(T), defaultValue);
 
         internal object Convert(object value)
         {
@@ -43,9 +31,7 @@ namespace Xamarin.Forms
                 if (ReturnType == typeof(bool))
                     return bool.Parse(s);
                 if (ReturnType == typeof(Color))
-                    return Color.Parse(s);
-                if (ReturnType.IsEnum)
-                    return Enum.Parse(ReturnType, s, true);
+                    return Color.FromHex(s);
             }
             if (ReturnType == typeof(string))
                 return System.Convert.ToString(value, CultureInfo.InvariantCulture);
@@ -56,14 +42,12 @@ namespace Xamarin.Forms
         }
     }
 
-    public abstract class BindableObject : INotifyPropertyChanged
+    public abstract class BindableObject
     {
         readonly Dictionary<BindableProperty, object> values = new Dictionary<BindableProperty, object>();
         readonly Dictionary<BindableProperty, BindingBase> bindings = new Dictionary<BindableProperty, BindingBase>();
         object bindingContext;
         bool ownContext;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public object BindingContext
         {
@@ -91,30 +75,19 @@ namespace Xamarin.Forms
             OnBindingContextChanged();
         }
 
-        protected virtual void OnBindingContextChanged() => OnPropertyChanged(nameof(BindingContext));
+        protected virtual void OnBindingContextChanged() { }
 
         public object GetValue(BindableProperty property)
             => values.TryGetValue(property, out var v) ? v : property.DefaultValue;
 
-        public void SetValue(BindableProperty property, object value) => SetConverted(property, property.Convert(value));
+        public void SetValue(BindableProperty property, object value) => values[property] = property.Convert(value);
 
-        void SetConverted(BindableProperty property, object value)
+        public void SetBinding(BindableProperty targetProperty, string path)
         {
-            var old = GetValue(property);
-            values[property] = value;
-            if (Equals(old, value))
-                return;
-            property.Changed?.Invoke(this, old, value);
-            OnPropertyChanged(property.PropertyName);
-        }
-
-        public void SetBinding(BindableProperty targetProperty, BindingBase binding)
-        {
+            var binding = new Binding(path);
             bindings[targetProperty] = binding;
             Apply(targetProperty, binding);
         }
-
-        public void SetBinding(BindableProperty targetProperty, string path) => SetBinding(targetProperty, new Binding(path));
 
         void Apply(BindableProperty property, BindingBase binding)
         {
@@ -128,11 +101,8 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            SetConverted(property, value);
+            values[property] = value;
         }
-
-        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
-            => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     public abstract class BindingBase
@@ -144,24 +114,19 @@ namespace Xamarin.Forms
     {
         public Binding(string path) { Path = path; }
 
-        public string Path { get; set; }
+        public string Path { get; }
 
         internal override bool TryGetValue(object source, out object value)
         {
-            value = source;
-            if (string.IsNullOrEmpty(Path) || Path == ".")
+            value = null;
+            if (source == null)
                 return true;
-            foreach (var part in Path.Split('.'))
-            {
-                if (value == null)
-                    return true;
-                var type = value.GetType();
-                var prop = type.GetProperty(part);
-                var field = prop == null ? type.GetField(part) : null;
-                if (prop == null && field == null)
-                    return false;
-                value = prop != null ? prop.GetValue(value) : field.GetValue(value);
-            }
+            var type = source.GetType();
+            var prop = type.GetProperty(Path);
+            var field = prop == null ? type.GetField(Path) : null;
+            if (prop == null && field == null)
+                return false;
+            value = prop != null ? prop.GetValue(source) : field.GetValue(source);
             return true;
         }
     }
@@ -200,7 +165,6 @@ namespace Xamarin.Forms
         {
             foreach (var child in LogicalChildren)
                 SetInheritedBindingContext(child, BindingContext);
-            base.OnBindingContextChanged();
         }
 
         internal Element Adopt(Element old, Element child)
@@ -230,19 +194,6 @@ namespace Xamarin.Forms
             item.Parent = owner;
             added?.Invoke(item);
         }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Parent = null;
-            base.RemoveItem(index);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (var item in this)
-                item.Parent = null;
-            base.ClearItems();
-        }
     }
 
     public static class NameScopeExtensions
@@ -261,20 +212,12 @@ namespace Xamarin.Forms
 
     public class FocusEventArgs : EventArgs
     {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused)
-        {
-            VisualElement = visualElement;
-            IsFocused = isFocused;
-        }
-
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
     }
 
     public class VisualElement : Element
     {
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create<bool>(nameof(IsVisible), typeof(VisualElement), true);
-        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create<bool>(nameof(IsEnabled), typeof(VisualElement), true);
+        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create<bool>(true);
+        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create<bool>(true);
 
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
@@ -284,35 +227,26 @@ namespace Xamarin.Forms
         public double WidthRequest { get; set; } = -1;
         public double MinimumHeightRequest { get; set; } = -1;
         public double MinimumWidthRequest { get; set; } = -1;
-        public bool IsFocused { get; private set; }
+        bool isFocused;
 
         public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
 
         public bool Focus()
         {
-            if (!IsFocused)
+            if (!isFocused)
             {
-                IsFocused = true;
-                Focused?.Invoke(this, new FocusEventArgs(this, true));
+                isFocused = true;
+                Focused?.Invoke(this, new FocusEventArgs());
             }
             return true;
         }
 
-        public void Unfocus()
-        {
-            if (!IsFocused)
-                return;
-            IsFocused = false;
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
-        }
+        public void Unfocus() => isFocused = false;
     }
 
     public interface IGestureRecognizer { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
-    public sealed class TapGestureRecognizer : GestureRecognizer
+    public sealed class TapGestureRecognizer : Element, IGestureRecognizer
     {
         public int NumberOfTapsRequired { get; set; } = 1;
 
@@ -336,12 +270,11 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
     {
-        public static readonly BindableProperty NameScopeProperty = BindableProperty.Create<INameScope>("NameScope", typeof(NameScope));
+        public static readonly BindableProperty NameScopeProperty = BindableProperty.Create<INameScope>();
 
         readonly Dictionary<string, object> names = new Dictionary<string, object>();
 
@@ -353,8 +286,6 @@ namespace Xamarin.Forms.Internals
                 throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope", nameof(name));
             names[name] = scopedElement;
         }
-
-        public void UnregisterName(string name) => names.Remove(name);
 
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
 

@@ -31,7 +31,7 @@ namespace Xamarin.Forms
             SynchronizationContext.SetSynchronizationContext(loop);
         }
 
-        public static bool RunUntilIdle(int timeoutMs = 15000) => Loop.RunUntilIdle(timeoutMs);
+        public static bool RunUntilIdle() => Loop.RunUntilIdle(15000);
 
         internal static void Add(Alert alert)
         {
@@ -51,16 +51,14 @@ namespace Xamarin.Forms
     {
         readonly TaskCompletionSource<bool> answer = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        internal Alert(Page page, string title, string message, string accept, string cancel)
+        internal Alert(string title, string message, string accept, string cancel)
         {
-            Page = page;
             Title = title;
             Message = message;
             Accept = accept;
             Cancel = cancel;
         }
 
-        public Page Page { get; }
         public string Title { get; }
         public string Message { get; }
         public string Accept { get; }
@@ -131,28 +129,18 @@ namespace Xamarin.Forms
 
     public static class Device
     {
-        public const string iOS = "iOS";
-        public const string Android = "Android";
-
-        public static string RuntimePlatform => Android;
+        public static string RuntimePlatform => "Android";
 
         public static void BeginInvokeOnMainThread(Action action) => Forms.Loop.Post(_ => action(), null);
 
         public static double GetNamedSize(NamedSize size, Type targetElementType) => size switch
         {
-            NamedSize.Micro => 10,
             NamedSize.Small => 14,
             NamedSize.Medium => 17,
             NamedSize.Large => 22,
-            NamedSize.Body => 16,
-            NamedSize.Header => 96,
-            NamedSize.Title => 24,
-            NamedSize.Subtitle => 16,
             NamedSize.Caption => 12,
             _ => 14,
         };
-
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
     }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]

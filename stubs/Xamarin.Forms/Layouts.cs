@@ -36,24 +36,23 @@ namespace Xamarin.Forms
 
     public class Grid : Layout<View>
     {
-        public static readonly BindableProperty RowProperty = BindableProperty.Create<int>("Row", typeof(Grid));
-        public static readonly BindableProperty ColumnProperty = BindableProperty.Create<int>("Column", typeof(Grid));
-        public static readonly BindableProperty RowSpanProperty = BindableProperty.Create<int>("RowSpan", typeof(Grid), 1);
-        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.Create<int>("ColumnSpan", typeof(Grid), 1);
+        public static readonly BindableProperty RowProperty = BindableProperty.Create<int>();
+        public static readonly BindableProperty ColumnProperty = BindableProperty.Create<int>();
+        public static readonly BindableProperty RowSpanProperty = BindableProperty.Create<int>(1);
+        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.Create<int>(1);
 
         public IList<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
         public IList<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
 
         public static void SetRow(BindableObject bindable, int value) => bindable.SetValue(RowProperty, value);
         public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue(ColumnProperty, value);
-        public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue(RowSpanProperty, value);
         public static void SetColumnSpan(BindableObject bindable, int value) => bindable.SetValue(ColumnSpanProperty, value);
     }
 
     public class AbsoluteLayout : Layout<View>
     {
-        public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.Create<Rectangle>("LayoutBounds", typeof(AbsoluteLayout));
-        public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.Create<AbsoluteLayoutFlags>("LayoutFlags", typeof(AbsoluteLayout));
+        public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.Create<Rectangle>();
+        public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.Create<AbsoluteLayoutFlags>();
 
         public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
         public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);

@@ -52,7 +52,7 @@ namespace Xamarin.Forms
 
         public Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
         {
-            var alert = new Alert(this, title, message, accept, cancel);
+            var alert = new Alert(title, message, accept, cancel);
             Forms.Add(alert);
             return alert.Task;
         }
@@ -95,8 +95,7 @@ namespace Xamarin.Forms
 
     public class NavigationPage : Page
     {
-        public static readonly BindableProperty TitleViewProperty = BindableProperty.Create<View>("TitleView", typeof(NavigationPage),
-            changed: (bindable, oldValue, newValue) => ((Element)bindable).Adopt((Element)oldValue, (Element)newValue));
+        public static readonly BindableProperty TitleViewProperty = BindableProperty.Create<View>();
 
         readonly List<Page> stack = new List<Page>();
 
@@ -137,7 +136,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class TabbedPage : Page, IElementConfiguration<TabbedPage>
+    public class TabbedPage : Page
     {
         Page currentPage;
 
@@ -161,7 +160,6 @@ namespace Xamarin.Forms
                     return;
                 var previous = currentPage;
                 currentPage = value;
-                OnPropertyChanged();
                 if (HasAppeared)
                 {
                     previous?.SendDisappearing();
@@ -179,7 +177,7 @@ namespace Xamarin.Forms
 
         public Application() { Current = this; }
 
-        public static Application Current { get; set; }
+        public static Application Current { get; private set; }
 
         public Page MainPage
         {
@@ -190,7 +188,6 @@ namespace Xamarin.Forms
                     return;
                 mainPage?.SendDisappearing();
                 mainPage = (Page)Adopt(mainPage, value);
-                OnPropertyChanged();
                 value?.SendAppearing();
             }
         }
@@ -200,17 +197,10 @@ namespace Xamarin.Forms
 
     public interface IConfigPlatform { }
 
-    public interface IConfigElement<out T> where T : Element
+    public interface IPlatformElementConfiguration<out TPlatform, out TElement>
+        where TPlatform : IConfigPlatform where TElement : Element
     {
-        T Element { get; }
-    }
-
-    public interface IPlatformElementConfiguration<out TPlatform, out TElement> : IConfigElement<TElement>
-        where TPlatform : IConfigPlatform where TElement : Element { }
-
-    public interface IElementConfiguration<out TElement> where TElement : Element
-    {
-        IPlatformElementConfiguration<T, TElement> On<T>() where T : IConfigPlatform;
+        TElement Element { get; }
     }
 
     sealed class PlatformElementConfiguration<TPlatform, TElement> : IPlatformElementConfiguration<TPlatform, TElement>
@@ -225,24 +215,20 @@ namespace Xamarin.Forms
 namespace Xamarin.Forms.PlatformConfiguration
 {
     public sealed class Android : IConfigPlatform { }
-    public sealed class iOS : IConfigPlatform { }
 }
 
 namespace Xamarin.Forms.PlatformConfiguration.AndroidSpecific
 {
     using FormsElement = Xamarin.Forms.TabbedPage;
 
-    public enum ToolbarPlacement { Default, Top, Bottom }
+    public enum ToolbarPlacement { Default, Bottom }
 
     public static class TabbedPage
     {
-        public static readonly BindableProperty ToolbarPlacementProperty = BindableProperty.Create<ToolbarPlacement>("ToolbarPlacement", typeof(TabbedPage));
+        public static readonly BindableProperty ToolbarPlacementProperty = BindableProperty.Create<ToolbarPlacement>();
 
-        public static IPlatformElementConfiguration<Android, FormsElement> SetToolbarPlacement(this IPlatformElementConfiguration<Android, FormsElement> config, ToolbarPlacement value)
-        {
-            config.Element.SetValue(ToolbarPlacementProperty, value);
-            return config;
-        }
+        public static void SetToolbarPlacement(this IPlatformElementConfiguration<Android, FormsElement> config, ToolbarPlacement value)
+            => config.Element.SetValue(ToolbarPlacementProperty, value);
     }
 }
 
@@ -250,7 +236,7 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
 {
     public static class Page
     {
-        public static readonly BindableProperty UseSafeAreaProperty = BindableProperty.Create<bool>("UseSafeArea", typeof(Page));
+        public static readonly BindableProperty UseSafeAreaProperty = BindableProperty.Create<bool>();
 
         public static void SetUseSafeArea(BindableObject element, bool value) => element.SetValue(UseSafeAreaProperty, value);
     }

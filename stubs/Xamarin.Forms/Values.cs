@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -21,13 +20,10 @@ namespace Xamarin.Forms
             A = Math.Clamp(a, 0, 1);
         }
 
-        public Color(double r, double g, double b) : this(r, g, b, 1) { }
-
         public double R { get; }
         public double G { get; }
         public double B { get; }
         public double A { get; }
-        public bool IsDefault => !isSet;
 
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
@@ -36,32 +32,17 @@ namespace Xamarin.Forms
         public static Color FromHex(string hex)
         {
             var h = hex.Trim().TrimStart('#');
-            if (h.Length == 3 || h.Length == 4)
-                h = string.Concat(Array.ConvertAll(h.ToCharArray(), c => new string(c, 2)));
             if (h.Length == 6)
                 h = "FF" + h;
-            return h.Length == 8 && uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? FromUint(v) : Default;
+            return h.Length == 8 && uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? FromUint(v) : default;
         }
-
-        internal static Color Parse(string value)
-        {
-            value = value.Trim();
-            if (value.StartsWith("#"))
-                return FromHex(value);
-            var field = typeof(Color).GetField(value, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
-            return field != null ? (Color)field.GetValue(null) : throw new FormatException($"Cannot convert \"{value}\" into Xamarin.Forms.Color");
-        }
-
-        public string ToHex() => $"#{(int)Math.Round(A * 255):X2}{(int)Math.Round(R * 255):X2}{(int)Math.Round(G * 255):X2}{(int)Math.Round(B * 255):X2}";
 
         public bool Equals(Color other) => isSet == other.isSet && (!isSet || (R == other.R && G == other.G && B == other.B && A == other.A));
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => isSet ? HashCode.Combine(R, G, B, A) : 0;
         public static bool operator ==(Color a, Color b) => a.Equals(b);
         public static bool operator !=(Color a, Color b) => !a.Equals(b);
-        public override string ToString() => isSet ? $"[Color: A={A}, R={R}, G={G}, B={B}]" : "[Color: Default]";
 
-        public static readonly Color Default = default;
         public static readonly Color Transparent = FromRgba(255, 255, 255, 0);
         public static readonly Color AliceBlue = FromHex("#F0F8FF");
         public static readonly Color Black = FromHex("#000000");
@@ -85,10 +66,9 @@ namespace Xamarin.Forms
 
     public class SolidColorBrush : Brush
     {
-        public SolidColorBrush() { }
         public SolidColorBrush(Color color) { Color = color; }
 
-        public Color Color { get; set; }
+        public Color Color { get; }
     }
 
     public struct Thickness
@@ -104,12 +84,10 @@ namespace Xamarin.Forms
             Bottom = bottom;
         }
 
-        public double Left { get; set; }
-        public double Top { get; set; }
-        public double Right { get; set; }
-        public double Bottom { get; set; }
-
-        public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
+        public double Left { get; }
+        public double Top { get; }
+        public double Right { get; }
+        public double Bottom { get; }
     }
 
     public enum LayoutAlignment { Start, Center, End, Fill }
@@ -122,8 +100,8 @@ namespace Xamarin.Forms
             Expands = expands;
         }
 
-        public LayoutAlignment Alignment { get; set; }
-        public bool Expands { get; set; }
+        public LayoutAlignment Alignment { get; }
+        public bool Expands { get; }
 
         public static readonly LayoutOptions Start = new LayoutOptions(LayoutAlignment.Start, false);
         public static readonly LayoutOptions Center = new LayoutOptions(LayoutAlignment.Center, false);
@@ -152,8 +130,6 @@ namespace Xamarin.Forms
 
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto);
         public static readonly GridLength Star = new GridLength(1, GridUnitType.Star);
-
-        public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
     }
 
     public struct Rectangle
@@ -166,29 +142,22 @@ namespace Xamarin.Forms
             Height = height;
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        public double X { get; }
+        public double Y { get; }
+        public double Width { get; }
+        public double Height { get; }
     }
 
     [Flags]
     public enum AbsoluteLayoutFlags
     {
         None = 0,
-        XProportional = 1,
-        YProportional = 2,
-        WidthProportional = 4,
-        HeightProportional = 8,
-        PositionProportional = 3,
-        SizeProportional = 12,
         All = ~0
     }
 
     public class Keyboard
     {
         public static Keyboard Default { get; } = new Keyboard();
-        public static Keyboard Email { get; } = new Keyboard();
         public static Keyboard Numeric { get; } = new Keyboard();
         public static Keyboard Plain { get; } = new Keyboard();
         public static Keyboard Telephone { get; } = new Keyboard();
@@ -196,30 +165,24 @@ namespace Xamarin.Forms
     }
 
     [Flags]
-    public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    public enum FontAttributes { None = 0, Bold = 1 }
 
     [Flags]
-    public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
+    public enum TextDecorations { None = 0, Underline = 1 }
 
-    public enum TextAlignment { Start, Center, End }
-    public enum TextTransform { None, Default, Lowercase, Uppercase }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-    public enum Aspect { AspectFit, AspectFill, Fill }
+    public enum TextAlignment { Start, Center }
+    public enum TextTransform { Default, Uppercase }
+    public enum LineBreakMode { WordWrap }
+    public enum Aspect { AspectFit, AspectFill }
     public enum StackOrientation { Vertical, Horizontal }
     public enum ListViewSelectionMode { None, Single }
     public enum EditorAutoSizeOption { Disabled, TextChanges }
     public enum ClearButtonVisibility { Never, WhileEditing }
-    public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
+    public enum NamedSize { Default, Small, Medium, Large, Caption }
 
     public class Easing
     {
-        readonly Func<double, double> easingFunc;
-
-        public Easing(Func<double, double> easingFunc) { this.easingFunc = easingFunc; }
-
-        public double Ease(double v) => easingFunc(v);
-
-        public static readonly Easing SpringIn = new Easing(x => x * x * ((1.70158 + 1) * x - 1.70158));
+        public static readonly Easing SpringIn = new Easing();
     }
 
     public abstract class ImageSource
@@ -234,8 +197,6 @@ namespace Xamarin.Forms
     public sealed class FileImageSource : ImageSource
     {
         public string File { get; set; }
-
-        public override string ToString() => $"File: {File}";
     }
 
     public sealed class StreamImageSource : ImageSource
@@ -245,14 +206,6 @@ namespace Xamarin.Forms
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue)
-        {
-            OldTextValue = oldTextValue;
-            NewTextValue = newTextValue;
-        }
-
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
     }
 
     public class CheckedChangedEventArgs : EventArgs
@@ -264,50 +217,17 @@ namespace Xamarin.Forms
 
     public class ItemTappedEventArgs : EventArgs
     {
-        public ItemTappedEventArgs(object group, object item, int itemIndex)
-        {
-            Group = group;
-            Item = item;
-            ItemIndex = itemIndex;
-        }
+        public ItemTappedEventArgs(object item) { Item = item; }
 
-        public object Group { get; }
         public object Item { get; }
-        public int ItemIndex { get; }
     }
 
-    public enum WebNavigationEvent { Back = 1, Forward, NewPage, Refresh }
-    public enum WebNavigationResult { Success = 1, Cancel, Timeout, Failure }
-
-    public class WebNavigationEventArgs : EventArgs
+    public class WebNavigatingEventArgs : EventArgs
     {
-        protected WebNavigationEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url)
-        {
-            NavigationEvent = navigationEvent;
-            Source = source;
-            Url = url;
-        }
-
-        public WebNavigationEvent NavigationEvent { get; }
-        public WebViewSource Source { get; }
-        public string Url { get; }
     }
 
-    public class WebNavigatingEventArgs : WebNavigationEventArgs
+    public class WebNavigatedEventArgs : EventArgs
     {
-        public WebNavigatingEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) : base(navigationEvent, source, url) { }
-
-        public bool Cancel { get; set; }
-    }
-
-    public class WebNavigatedEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result) : base(navigationEvent, source, url)
-        {
-            Result = result;
-        }
-
-        public WebNavigationResult Result { get; }
     }
 
     public abstract class WebViewSource

@@ -4,19 +4,19 @@ using System;
 namespace Xamarin.Forms.Xaml
 {
     [Flags]
-    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {
         public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationOptions XamlCompilationOptions { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class XamlFilePathAttribute : Attribute
     {
-        public XamlFilePathAttribute(string filePath = "") => FilePath = filePath;
+        public XamlFilePathAttribute(string filePath) => FilePath = filePath;
         public string FilePath { get; }
     }
 
@@ -24,9 +24,9 @@ namespace Xamarin.Forms.Xaml
     public sealed class XamlResourceIdAttribute : Attribute
     {
         public XamlResourceIdAttribute(string resourceId, string path, Type type) { ResourceId = resourceId; Path = path; Type = type; }
-        public string ResourceId { get; set; }
-        public string Path { get; set; }
-        public Type Type { get; set; }
+        public string ResourceId { get; }
+        public string Path { get; }
+        public Type Type { get; }
     }
 
     public class XamlParseException : Exception

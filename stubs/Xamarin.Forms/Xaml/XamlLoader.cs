@@ -146,7 +146,7 @@ namespace Xamarin.Forms.Xaml
                     var parts = ns.Substring(14).Split(';').Select(s => s.Trim()).ToArray();
                     typeName = parts[0] + "." + name.LocalName;
                     var an = parts.Skip(1).FirstOrDefault(s => s.StartsWith("assembly="))?.Substring(9);
-                    asm = an == null ? assembly : AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == an) ?? Assembly.Load(an);
+                    asm = an == null ? assembly : AppDomain.CurrentDomain.GetAssemblies().First(x => x.GetName().Name == an);
                 }
                 else throw Error(at, $"unknown xmlns \"{ns}\"");
                 return asm.GetType(typeName) ?? throw Error(at, $"type {typeName} not found in {asm.GetName().Name}");
@@ -173,11 +173,7 @@ namespace Xamarin.Forms.Xaml
         static void SetContent(object obj, PropertyInfo p, object value)
         {
             if (p.CanWrite && p.PropertyType.IsInstanceOfType(value)) { p.SetValue(obj, value); return; }
-            var coll = p.GetValue(obj) ?? throw new XamlParseException($"{obj.GetType().Name}.{p.Name} is null");
-            if (coll is IList list) { list.Add(value); return; }
-            var add = coll.GetType().GetInterfaces().Prepend(coll.GetType()).SelectMany(t => t.GetMethods())
-                .First(m => m.Name == "Add" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
-            add.Invoke(coll, new[] { value });
+            ((IList)p.GetValue(obj)).Add(value);
         }
 
         static bool IsBinding(string value, out string path)
@@ -185,15 +181,13 @@ namespace Xamarin.Forms.Xaml
             path = null;
             value = value.Trim();
             if (!value.StartsWith("{Binding") || !value.EndsWith("}")) return false;
-            path = value.Substring(8, value.Length - 9).Split(',').Select(s => s.Trim())
-                .Select(s => s.StartsWith("Path=") ? s.Substring(5).Trim() : s).FirstOrDefault(s => !s.Contains('='));
-            if (string.IsNullOrEmpty(path)) path = ".";
+            path = value.Substring(8, value.Length - 9).Trim();
             return true;
         }
 
         static object Convert(string value, Type type, Type target)
         {
-            var t = Nullable.GetUnderlyingType(type) ?? type;
+            var t = type;
             var s = value.Trim();
             var inv = CultureInfo.InvariantCulture;
             if (t == typeof(string) || t == typeof(object)) return value;
@@ -206,9 +200,9 @@ namespace Xamarin.Forms.Xaml
             if (t.IsInstanceOfType(named)) return named;
             if (t == typeof(Color)) return Color.FromHex(s);
             if (t == typeof(ImageSource)) return ImageSource.FromFile(s);
-            if (t.Name == "Brush") return Activator.CreateInstance(t.Assembly.GetType("Xamarin.Forms.SolidColorBrush"), Convert(s, typeof(Color), target));
+            if (t == typeof(Brush)) return new SolidColorBrush((Color)Convert(s, typeof(Color), target));
             if (t == typeof(GridLength) && s.EndsWith("*"))
-                return new GridLength(s == "*" ? 1 : double.Parse(s.TrimEnd('*'), inv), GridUnitType.Star);
+                return new GridLength(double.Parse(s.TrimEnd('*'), inv), GridUnitType.Star);
             var args = s.Split(',').Select(x => (object)double.Parse(x.Trim(), inv)).ToArray();
             var ctor = t.GetConstructor(Enumerable.Repeat(typeof(double), args.Length).ToArray())
                 ?? throw new XamlParseException($"cannot convert \"{value}\" to {t.Name}");
