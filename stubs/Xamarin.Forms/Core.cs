@@ -2,23 +2,28 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
     public sealed class BindableProperty
     {
-        BindableProperty(Type type, object defaultValue)
+        BindableProperty(string name, Type type, object defaultValue)
         {
+            PropertyName = name;
             ReturnType = type;
             DefaultValue = defaultValue ?? (type.IsValueType ? Activator.CreateInstance(type) : null);
         }
 
+        public string PropertyName { get; }
         public Type ReturnType { get; }
         public object DefaultValue { get; }
 
-        internal static BindableProperty Create<T>(object defaultValue = null) => new BindableProperty(typeof(T), defaultValue);
+        internal static BindableProperty Create<T>(object defaultValue = null, [CallerMemberName] string field = null)
+            => new BindableProperty(field[..^"Property".Length], typeof(T), defaultValue);
 
         internal object Convert(object value)
         {
@@ -42,12 +47,14 @@ namespace Xamarin.Forms
         }
     }
 
-    public abstract class BindableObject
+    public abstract class BindableObject : INotifyPropertyChanged
     {
         readonly Dictionary<BindableProperty, object> values = new Dictionary<BindableProperty, object>();
         readonly Dictionary<BindableProperty, BindingBase> bindings = new Dictionary<BindableProperty, BindingBase>();
         object bindingContext;
         bool ownContext;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public object BindingContext
         {
@@ -80,7 +87,15 @@ namespace Xamarin.Forms
         public object GetValue(BindableProperty property)
             => values.TryGetValue(property, out var v) ? v : property.DefaultValue;
 
-        public void SetValue(BindableProperty property, object value) => values[property] = property.Convert(value);
+        public void SetValue(BindableProperty property, object value) => Store(property, property.Convert(value));
+
+        void Store(BindableProperty property, object value)
+        {
+            if (Equals(GetValue(property), value))
+                return;
+            values[property] = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(property.PropertyName));
+        }
 
         public void SetBinding(BindableProperty targetProperty, string path)
         {
@@ -101,7 +116,7 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            values[property] = value;
+            Store(property, value);
         }
     }
 
