@@ -13,6 +13,7 @@ namespace WaterBilling.Tests
     public abstract class AppTest : IDisposable
     {
         readonly WebApplication service;
+        readonly string data = Directory.CreateTempSubdirectory("waterbills").FullName;
         protected Screen Phone;
 
         protected AppTest()
@@ -24,11 +25,15 @@ namespace WaterBilling.Tests
             service = WaterBillingService.Program.Create($"http://127.0.0.1:{port}");
             service.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("WATERBILLING_METHOD_NAME", $"http://127.0.0.1:{port}/WaterBillingService.asmx");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("waterbills").FullName);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             Environment.SetEnvironmentVariable("WATERBILLING_OFFLINE", null);
         }
 
-        public void Dispose() => service.StopAsync().GetAwaiter().GetResult();
+        public void Dispose()
+        {
+            service.StopAsync().GetAwaiter().GetResult();
+            Directory.Delete(data, true);
+        }
 
         protected void Start() => Phone = Screen.Start();
 
