@@ -126,7 +126,7 @@ namespace WaterBilling
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(Method_Name + "/getdetailsbymobileno");
                 string item = "mMobileNo=" + HttpUtility.UrlEncode(Encrypt(mobileNo)) + "&cAccessID=" + HttpUtility.UrlEncode(Encrypt(accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(Encrypt(accesskey));
                 HttpResponseMessage response = await client.PostAsync(client.BaseAddress, new StringContent(item, Encoding.UTF8, "application/x-www-form-urlencoded"));

@@ -233,7 +233,7 @@ namespace WaterBilling
                     "CommPipeSize='" + EscapeSql(entry_pipesize.Text) + "'," +
                     "FlushingDist='" + EscapeSql(entry_flushingdistance.Text) + "'," +
                     "ExistingFitting='" + EscapeSql(entry_existingfitting.Text) + "'," +
-                    string.Format("PinCode='{0}', CorrespondenceAddress='{1}', DivisionId='{2}', SubDivid='{3}', ipaddress='{4}'"
+                    string.Format("PinCode='{0}', CorrespondenceAddress='{1}', DivisionId='{2}', SubDivid='{3}', ipaddress='{4}' where formstatus='D'"
                     , EscapeSql(entry_pincode.Text), EscapeSql(entry_address.Text), EscapeSql(divisonid), EscapeSql(subdivisonid), EscapeSql(await App.GetIPAddress()));
                 applyForNewConnectionDatabase.UpdateCustomquery(q);
                 Application.Current.MainPage = new NavigationPage(new ApplyForNewConnPage4())
@@ -357,7 +357,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getiphdivisions");
                     StringContent queryString = new StringContent("&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, queryString);
@@ -386,33 +386,33 @@ namespace WaterBilling
                     else
                     {
                         ((ContentView)Loading_activity).IsVisible = false;
-                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("close"));
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (TimeoutException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (Exception ex)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
             }
             else
             {
-                await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 ((ContentView)Loading_activity).IsVisible = false;
             }
             iPHDivisonslist = DivisonDatabase.GetIPHDivison("Select * from IPHDivison where  officename !='' order by officename ASC").ToList();
@@ -441,7 +441,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getiphsubdivisions");
                     StringContent queryString = new StringContent("divid=" + HttpUtility.UrlEncode(App.Encrypt(divid)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, queryString);
@@ -470,33 +470,33 @@ namespace WaterBilling
                     else
                     {
                         ((ContentView)Loading_activity).IsVisible = false;
-                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("close"));
                     }
                 }
                 catch (OperationCanceledException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (TimeoutException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
                 catch (Exception ex)
                 {
-                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey(App.GetLabelByKey("close")));
+                    await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey("close"));
                     ((ContentView)Loading_activity).IsVisible = false;
                 }
             }
             else
             {
-                await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 ((ContentView)Loading_activity).IsVisible = false;
             }
             iPHSubDivisonsList = subDivisonDatabase.GetIPHSubDivison("Select * from IPHSubDivison order by officename ASC").ToList();

@@ -135,6 +135,7 @@ namespace WaterBilling
                 }
                 catch (Exception exp)
                 {
+                    Loading_activity.IsVisible = false;
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("unablefetchlocation"), App.GetLabelByKey("close"));
                 }
                 img_uplodaedimage.IsVisible = true;
@@ -176,7 +177,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/getiphdivisions");
                     StringContent content = new StringContent("cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
 
@@ -263,7 +264,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/getiphsubdivisions");
                     StringContent content = new StringContent("divid=" + HttpUtility.UrlEncode(App.Encrypt(divid)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");                
 
@@ -400,15 +401,15 @@ namespace WaterBilling
                     return false;
                 }
 
+                if (!App.isNumeric(entry_mobno.Text))
+                {
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("numeric")+" "+ App.GetLabelByKey("mobileno"), App.GetLabelByKey("Close"));
+                    return false;
+                }
                 var mobileno = Int64.Parse(entry_mobno.Text);
                 if (mobileno < 6000000000)
                 {
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
-                    return false;
-                }
-                if (!App.isNumeric(entry_mobno.Text))
-                {
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("numeric")+" "+ App.GetLabelByKey("mobileno"), App.GetLabelByKey("Close"));
                     return false;
                 }
                 if (String.IsNullOrEmpty(entry_name.Text))
@@ -517,7 +518,7 @@ namespace WaterBilling
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("savingappdtls");            
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/savewaterleakagecomplaint");
 
                 var b4encodeing = "&complaintno=" + HttpUtility.UrlEncode(App.Encrypt("0"))

@@ -113,9 +113,9 @@ namespace WaterBilling
             {
                 var stack = (ImageButton)sender;
                 var s = stack.CommandParameter.ToString();
-                string sc = "Select billspresentforpayment from billDetails where accountno='" + s.Replace("'", "''") + "'";
-                billDetailslist = billDetailsDatabase.GetBillDetails(sc).ToList();
-                var billspayment = billDetailslist.ElementAt(0).billspresentforpayment;
+                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'";
+                savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
+                var billspayment = savedAccountLst.ElementAt(0).billspresentforpayment;
                 onlineaccnoforpayment = s;
                 if (billspayment.Contains("Y"))
                 {
@@ -130,9 +130,9 @@ namespace WaterBilling
             {
                 var btn = (Button)sender;
                 var s = btn.CommandParameter.ToString();
-                string sc = "Select billspresentforpayment from billDetails where accountno='" + s.Replace("'", "''") + "'";
-                billDetailslist = billDetailsDatabase.GetBillDetails(sc).ToList();
-                var billspayment = billDetailslist.ElementAt(0).billspresentforpayment;
+                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'";
+                savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
+                var billspayment = savedAccountLst.ElementAt(0).billspresentforpayment;
                 onlineaccnoforpayment = s;
                 if (billspayment.Contains("Y"))
                 {
@@ -206,8 +206,8 @@ namespace WaterBilling
         {
             var stack = (ImageButton)sender;
             var s = stack.CommandParameter.ToString();
-            billDetailslist = billDetailsDatabase.GetBillDetails("Select periodofbillid from BillDetails where accountno='" + s.Replace("'", "''") + "'").ToList();
-            var periodid = billDetailslist.ElementAt(0).periodofbillid;
+            savedAccountLst = savedAccountListDatabase.GetSavedAccountList("Select periodofbillid from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'").ToList();
+            var periodid = savedAccountLst.ElementAt(0).periodofbillid;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 await ViewPaymentReceipt(s, periodid);
@@ -226,7 +226,8 @@ namespace WaterBilling
                 }
 
                 await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
-                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc")+ s, App.GetLabelByKey("close"));
+                if (!viewPaymentReceiptslist.Any())
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc")+ s, App.GetLabelByKey("close"));
             }
 
         }
@@ -239,7 +240,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new System.Net.Http.HttpClient();
+                    using var httpClient = new System.Net.Http.HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getWaterBillPaymentReceipt");
                     var postData = "mOnlineaccountNo=" + HttpUtility.UrlEncode(App.Encrypt (accno)) + "&mbillperiodid=" + HttpUtility.UrlEncode(App.Encrypt(billid)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
 
@@ -391,7 +392,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new System.Net.Http.HttpClient();
+                    using var httpClient = new System.Net.Http.HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/AddanewAccountNo");
                     var postData = "mOnlineaccountNo=" + HttpUtility.UrlEncode(App.Encrypt(accno)) + "&mMobileNo=" + HttpUtility.UrlEncode(App.Encrypt(savedmobno)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
                     var stringcontent = new System.Net.Http.StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
@@ -427,6 +428,11 @@ namespace WaterBilling
                                                 lbl_PleaseWait.Text = App.GetLabelByKey("updccdtls");
                                                 await App.GetDetailsByMobileNo(savedmobno);
                                                 Loading_activity.IsVisible = false;
+                                            }
+                                            else
+                                            {
+                                                Loading_activity.IsVisible = false;
+                                                await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(item["Column1"].ToString()), App.GetLabelByKey("Close"));
                                             }
                                         }
 

@@ -122,6 +122,7 @@ namespace WaterBilling.Tests
         public void WUserFindsAndDeletesUsersOfTheAppDatabase()
         {
             var users = new WUser();
+            DependencyService.Get<ISQLite>().GetConnection().Insert(new User { Id = "6", UserName = "ram" });
             DependencyService.Get<ISQLite>().GetConnection().Insert(new User { Id = "7", UserName = "d'souza" });
             Assert.Equal("7", users.GetByUserName("d'souza").Id);
             Assert.Equal("d'souza", users.GetByUserByUserId("7").UserName);

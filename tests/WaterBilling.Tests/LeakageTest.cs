@@ -76,6 +76,7 @@ namespace WaterBilling.Tests
                 Environment.SetEnvironmentVariable("WATERBILLING_GPS", "no fix");
                 Tap("Take Photo");
                 Assert.Contains(App.GetLabelByKey("unablefetchlocation"), LastAlert);
+                Assert.DoesNotContain(App.GetLabelByKey("fetchgeocoor"), Shown);
                 Alerts(App.GetLabelByKey("nogps"));
             }
             finally

@@ -58,6 +58,25 @@ namespace WaterBilling.Tests
         }
 
         [Fact]
+        public void TheSearchTabPaysWithAComplaintForAnAccountSavedUnderAnotherMobile()
+        {
+            SignIn("9816000001");
+            Phone.Do("tab 1");
+            Tap("entry \"Online Account No.", "HPSML0100001");
+            Tap("button: Search");
+            Tap("toolbar: ic_logout1.png");
+            Answer(true);
+            SignIn("9816000002");
+            Phone.Do("tab 1");
+            Tap("ic_rupeelargegreen");
+            Tap("button: Yes");
+            Tap("Enter Complaint", "Meter reading is wrong");
+            Tap("button: Pay");
+            Assert.Contains("Your complaint has been registered", LastAlert);
+            Assert.Contains(BillPage, Shown);
+        }
+
+        [Fact]
         public void AComplaintMustBeGivenInLettersAndNumbers()
         {
             FindAsGuestAndPay("HPSML0100001");

@@ -63,7 +63,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/generateuniquetransno") };
+                    using var httpClient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/generateuniquetransno") };
                     var content = new StringContent("cAccessID= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, content);
                     if (!response.IsSuccessStatusCode)
@@ -142,7 +142,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/saveAdvanceamount");
                     var ip = await App.GetIPAddress(); if (String.IsNullOrEmpty(ip)) { ip = "192.168.1.1"; }
                     var content = new StringContent(
@@ -215,7 +215,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new HttpClient();
+                    using var httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/Getconsumerdetails");
                     var content = new StringContent("mOnlineaccountNo=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, content);
@@ -289,7 +289,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/startpaymentTransaction");
                     var ip = await App.GetIPAddress(); if (String.IsNullOrEmpty(ip)) { ip = "192.168.1.1"; }
                     var content = new StringContent(

@@ -51,9 +51,9 @@ namespace WaterBilling
 
         async void PopupBtn_raisecomplaint_Clicked(object sender, EventArgs e)
         {
-            string query1 = "Select periodofbillid from billDetails where accountno='" + (onlineaccnoforpayment ?? "").Replace("'", "''") +"'";
-            billDetailslist = billDetailsDatabase.GetBillDetails(query1).ToList();
-            string periodofbillid = billDetailslist.ElementAt(0).periodofbillid;
+            string query1 = "Select periodofbillid from savedAccountList where onlineaccountno='" + (onlineaccnoforpayment ?? "").Replace("'", "''") +"'";
+            savedAccountLst = savedAccountListDatabase.GetSavedAccountList(query1).ToList();
+            string periodofbillid = savedAccountLst.ElementAt(0).periodofbillid;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 if (await checkvalidation1())
@@ -80,7 +80,7 @@ namespace WaterBilling
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("subcomp");
             try
             {
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.BaseAddress = new Uri(App.Method_Name + "/savewaterbillcomplaint");
                 HttpContent contentPost = new StringContent("&OnlineAccountno=" + HttpUtility.UrlEncode(App.Encrypt(onlineaccnoforpayment))
                                                              + "&periodofbillid=" + HttpUtility.UrlEncode(App.Encrypt(periodofbill))

@@ -226,7 +226,7 @@ namespace WaterBilling
                     "',OwnerName ='" +
                     EscapeSql(entry_nameofownerofbuild.Text) +
                     "',KhasraNo ='" +
-                    EscapeSql(entry_khasranumber.Text) + "'";
+                    EscapeSql(entry_khasranumber.Text) + "' where formstatus='D'";
                 applyForNewConnectionDatabase.UpdateCustomquery(updatestatement);
 
                 Application.Current.MainPage = new NavigationPage(new ApplyForNewConnPage3())

@@ -22,7 +22,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new HttpClient();
+                    using var httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getWaterBillPaymentReceipt");
                     var content = new StringContent("mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno))
                                                     +"&mbillperiodid= "+System.Web.HttpUtility.UrlEncode(App.Encrypt(billid))
@@ -78,6 +78,7 @@ namespace WaterBilling
                         }
                         else
                         {
+                            Loading_activity.IsVisible = false;
                             await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcf"), App.GetLabelByKey("close"));
 
                         }
@@ -160,7 +161,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var httpClient = new HttpClient();
+                    using var httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/AddanewAccountNo");
                     var content = new StringContent("mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno))
                                                     + "&mMobileNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(savedmobno))
@@ -202,6 +203,7 @@ namespace WaterBilling
                             }
                             else
                             {
+                                Loading_activity.IsVisible = false;
                                 await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcf"), App.GetLabelByKey("close"));
 
                             }
@@ -379,7 +381,7 @@ namespace WaterBilling
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait")+"\n"+ App.GetLabelByKey("subcomp");
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.BaseAddress = new Uri(App.Method_Name + "/savewaterbillcomplaint");
                 var content = new StringContent("&OnlineAccountno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(onlineaccnoforpayment))
                                                 + "&periodofbillid=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(periodofbill))

@@ -170,7 +170,8 @@ namespace WaterBilling
 					Application.Current.MainPage = new NavigationPage(new ViewPaymentReceiptpage(accountno)) { BarBackgroundColor = Color.FromHex("#2196f3"), BarTextColor = Color.WhiteSmoke };
 				}
 				await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("Close"));
-				await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc") + accountno, App.GetLabelByKey("Close"));
+				if (!viewPaymentReceiptslist.Any())
+					await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc") + accountno, App.GetLabelByKey("Close"));
 			}
 
 		}
@@ -184,8 +185,7 @@ namespace WaterBilling
 			{
 				try
 				{
-					HttpClient httpClient;
-					httpClient = new HttpClient();
+					using HttpClient httpClient = new HttpClient();
 					httpClient.BaseAddress = new Uri(App.Method_Name + "/getWaterBillPaymentReceipt");
 					var contentvalue = "mOnlineaccountNo=" + HttpUtility.UrlEncode(App.Encrypt(accno)) +
 					"&mbillperiodid=" + HttpUtility.UrlEncode(App.Encrypt(billid)) +
@@ -202,7 +202,6 @@ namespace WaterBilling
 						if (parsed.HasValues)
 						{
 							viewPaymentReceiptDatabase = new ViewPaymentReceiptDatabase();
-							viewPaymentReceiptDatabase.DeleteViewPaymentReceipt();
 							foreach (var item in parsed)
 							{
 								if (item.Key == "getWaterBillPaymentReceipt")
@@ -215,6 +214,7 @@ namespace WaterBilling
 									}
 									else
 									{
+										viewPaymentReceiptDatabase.DeleteViewPaymentReceipt();
 										ViewPaymentReceipt quoteitem = new ViewPaymentReceipt();
 										foreach (JToken quote in wraper)
 										{

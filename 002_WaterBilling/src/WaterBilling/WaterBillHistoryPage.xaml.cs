@@ -69,9 +69,8 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client;
+                    using HttpClient client = new HttpClient();
                     HttpResponseMessage result;
-                        client = new HttpClient();
                         client.BaseAddress = new Uri(App.Method_Name + "/showwaterbillshistory");
                         string r1 = "mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
                         string h = "mOnlineaccountNo= " + App.Encrypt(accno) + "&cAccessID=" + App.Encrypt(App.accessid) + "&cAccessKey=" + App.Encrypt(App.accesskey);
@@ -140,6 +139,7 @@ namespace WaterBilling
                             }
                         }
                     }
+                    Loading_activity.IsVisible = false;
                 }
                 catch (OperationCanceledException)
                 {
@@ -204,7 +204,7 @@ namespace WaterBilling
             Lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchpaydtls");
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/getWaterBillPaymentReceipt");
                 HttpContent content = new StringContent("mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&mbillperiodid= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(billid)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
                 var result = await client.PostAsync(client.BaseAddress, content);

@@ -88,18 +88,18 @@ namespace WaterBilling
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("10digitmob"), App.GetLabelByKey("Close"));
                     return false;
                 }
-                if (long.Parse(Entry_regMobileNo.Text) < 6000000000)
-                {
-
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
-                    return false;
-                }
                 if (App.isNumeric(Entry_regMobileNo.Text) == false)
                 {
 
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("numeric")+" "+ App.GetLabelByKey("mobileno"), App.GetLabelByKey("Close"));
                     return false;
                 }             
+                if (long.Parse(Entry_regMobileNo.Text) < 6000000000)
+                {
+
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
+                    return false;
+                }
             }
 
             catch (Exception ex)
@@ -133,16 +133,16 @@ namespace WaterBilling
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("10digitmobcon"), App.GetLabelByKey("Close"));
                     return false;
                 }
-                if (long.Parse(Entry_regconfirmMobileNo.Text) < 6000000000)
-                {
-
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
-                    return false;
-                }
                 if (App.isNumeric(Entry_regconfirmMobileNo.Text) == false)
                 {
 
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("numeric") + " " + App.GetLabelByKey("conmob"), App.GetLabelByKey("Close"));
+                    return false;
+                }
+                if (long.Parse(Entry_regconfirmMobileNo.Text) < 6000000000)
+                {
+
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
                     return false;
                 }
             }

@@ -113,7 +113,7 @@ namespace WaterBilling
                  !CrossMedia.Current.IsTakePhotoSupported)
                 {
                     await Application.Current.MainPage.DisplayAlert("", "No Camera Found", "Close");
-                    return results;
+                    return new string[] { };
                 }
 
                 var mediaOptions = new Plugin.Media.Abstractions.StoreCameraMediaOptions

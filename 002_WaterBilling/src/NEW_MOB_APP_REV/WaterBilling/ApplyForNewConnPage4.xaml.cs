@@ -201,7 +201,7 @@ namespace WaterBilling
                 {
                     if (result.FileName.EndsWith("pdf", StringComparison.OrdinalIgnoreCase))
                     {
-                       Stream docstream = await result.OpenReadAsync();
+                       using Stream docstream = await result.OpenReadAsync();
                       
                         if((docstream.Length / 1024) >= 1024)
                         {
@@ -253,6 +253,7 @@ namespace WaterBilling
             catch(Exception ex)
             {
                 Console.WriteLine(App.GetLabelByKey("exchfl") + ex.ToString());
+                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("exchfl") + ex.Message, App.GetLabelByKey("close"));
             }
 
             return null;
@@ -303,7 +304,7 @@ namespace WaterBilling
                 {
                     try
                     {
-                        var httpClient = new System.Net.Http.HttpClient();
+                        using var httpClient = new System.Net.Http.HttpClient();
 
                         httpClient.BaseAddress = new Uri(App.Method_Name + "/savenewConnectionApplicationdetailswithemail");
                         var vContent = "&Maction=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("S")) + "&Application_code=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("")) + "&relation_code=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(relation_code)) + "&guardianname=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(guardianname)) + "&applicantname=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(applicantname)) + "&U_R=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(U_R)) + "&connectiontype=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(connectiontype)) + "&village_name=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(village_name)) + "&ward_name=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(ward_name)) + "&S_N=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(S_N)) + "&po_name=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(po_name)) + "&tehsil_name=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(tehsil_name)) + "&district_code=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(district_code)) + "&mobile_number=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(mobile_number)) + "&HouseName=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(HouseName)) + "&Locality=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(Locality)) + "&ConstYear=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(ConstYear)) + "&OwnerName=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(OwnerName)) + "&KhasraNo=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(KhasraNo)) + "&OwnerOrTenant=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(OwnerOrTenant)) + "&NewOrOldConst=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(NewOrOldConst)) + "&WhetherApproved=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(WhetherApproved)) + "&CommPipeSize=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(CommPipeSize)) + "&FlushingDist=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(FlushingDist)) + "&ExistingFitting=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(ExistingFitting)) + "&PinCode=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(PinCode)) + "&CorrespondenceAddress=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(CorrespondenceAddress)) + "&DivisionId=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(DivisionId)) + "&SubDivid=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(SubDivid)) + "&ipaddress=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(ipaddress)) + "&fuDoc1=" + System.Web.HttpUtility.UrlEncode(doc1) + "&fuDoc2=" + System.Web.HttpUtility.UrlEncode(doc2) + "&fuDoc3=" + System.Web.HttpUtility.UrlEncode(doc3) + "&fuDoc4=" + System.Web.HttpUtility.UrlEncode(doc4) + "&email_id=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(email)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey));

@@ -20,7 +20,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/searchforconsumers");
                     HttpContent content = new StringContent("M_N=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(M_N)) + "&mobileno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(entry_conmobnumber.Text)) + "&subdivid=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(subdivisonid)) + "&nameofconsumer=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(entry_conname.Text)) + "&onlineaccountno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(entry_onlineaccountno.Text)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, content);
@@ -230,7 +230,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/searchforconsumers");
                     HttpContent content = new StringContent("M_N=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("O")) + "&mobileno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("")) + "&subdivid=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("")) + "&nameofconsumer=" + System.Web.HttpUtility.UrlEncode(App.Encrypt("")) + "&onlineaccountno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage response = await httpClient.PostAsync(httpClient.BaseAddress, content);

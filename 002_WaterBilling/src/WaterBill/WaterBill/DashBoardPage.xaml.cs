@@ -176,7 +176,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/deleteanOnlineaccountNo");
                     string item = "mOnlineaccountNo= " + HttpUtility.UrlEncode(App.Encrypt(accno)) + "&mMobileNo= " + HttpUtility.UrlEncode(App.Encrypt(savedmobno)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
                     string data = "mOnlineaccountNo= " + App.Encrypt(accno) + "&mMobileNo= " + App.Encrypt(savedmobno) + "&cAccessID=" + App.Encrypt(App.accessid) + "&cAccessKey=" + App.Encrypt(App.accesskey);

@@ -24,7 +24,7 @@ namespace WaterBilling
                     var current = Xamarin.Essentials.Connectivity.NetworkAccess;
                     if (current == Xamarin.Essentials.NetworkAccess.Internet)
                     {
-                        HttpClient httpClient = new HttpClient();
+                        using HttpClient httpClient = new HttpClient();
                         httpClient.BaseAddress = new Uri(App.Method_Name + "/checkWhetherOnlineAccountNo");
                         HttpContent cont = new StringContent("mOnlineaccountNo=" + HttpUtility.UrlEncode(App.Encrypt(entry_onlineaccountno.Text.ToUpper())) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid))+ "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                         HttpResponseMessage hrm = await httpClient.PostAsync(httpClient.BaseAddress, cont);
@@ -119,7 +119,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getiphdivisions");
                     HttpContent cont = new StringContent("cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid))+"&cAccessKey="+ HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage hrm = await httpClient.PostAsync(httpClient.BaseAddress, cont);
@@ -198,7 +198,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient httpClient = new HttpClient();
+                    using HttpClient httpClient = new HttpClient();
                     httpClient.BaseAddress = new Uri(App.Method_Name + "/getiphsubdivisions");
                     HttpContent cont = new StringContent("divid=" + HttpUtility.UrlEncode(App.Encrypt(divid))+ "&cAccessID="
                         + HttpUtility.UrlEncode(App.Encrypt(App.accessid))+ "&cAccessKey="

@@ -141,7 +141,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/getoldapplicationdetails");
                     var formContent = new StringContent("ApplicationId=" + HttpUtility.UrlEncode(App.Encrypt("WC/" + entry_applicationno.Text))
                         + "&mobileno=" + HttpUtility.UrlEncode(App.Encrypt(entry_mobileno.Text))
@@ -173,6 +173,7 @@ namespace WaterBilling
 
                                         if (json.Contains("Column1"))
                                         {
+                                            stack_statuslabels.IsVisible = false;
                                             Loading_activity.IsVisible = false;
                                             await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(parsed["getoldapplicationdetails"][0]["Column1"].ToString()), App.GetLabelByKey("close"));
                                         }

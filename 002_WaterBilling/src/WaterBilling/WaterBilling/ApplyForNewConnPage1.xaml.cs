@@ -105,7 +105,7 @@ namespace WaterBilling
                 }
                 else
                 {
-                    DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                    DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 }
             }
 
@@ -187,7 +187,7 @@ namespace WaterBilling
                         ",guardianname ='" + EscapeSql(entry_Guardianname.Text) + "'" +
                         ",mobile_number ='" + EscapeSql(entry_Mobile.Text) + "'" +
                         ", connectiontype ='" + EscapeSql(connectionvalue) + "'" +
-                        " , email='" + EscapeSql(entry_email.Text) + "'";
+                        " , email='" + EscapeSql(entry_email.Text) + "' where formstatus='D'";
                     applyForNewConnectionDatabase.UpdateCustomquery(query);
                 }
                 else
@@ -308,7 +308,7 @@ namespace WaterBilling
                 lbl_PleaseWait.Text = "Please Wait...\nFetching Relation Details...";
                 if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
                 {
-                    var httpclient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/getrelationcodes") };
+                    using var httpclient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/getrelationcodes") };
                     var content = new StringContent("&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
 
                     HttpResponseMessage response = await httpclient.PostAsync(httpclient.BaseAddress, content);
@@ -387,7 +387,7 @@ namespace WaterBilling
                 lbl_PleaseWait.Text = "Please Wait...\nFetching Districts...";
                 if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
                 {
-                    var httpclient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/getdistricts") };
+                    using var httpclient = new HttpClient { BaseAddress = new Uri(App.Method_Name + "/getdistricts") };
                     var content = new StringContent("&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
 
                     HttpResponseMessage response = await httpclient.PostAsync(httpclient.BaseAddress, content);

@@ -150,7 +150,7 @@ namespace WaterBilling
                         await AddanewAccountNo(acclis);//link account
                     }
                 }
-                await DisplayAlert(App.GetLabelByKey("appname"), mySelectedAccount.Count().ToString() + App.GetLabelByKey("accadded"),App.GetLabelByKey(App.GetLabelByKey("close")));
+                await DisplayAlert(App.GetLabelByKey("appname"), mySelectedAccount.Count().ToString() + App.GetLabelByKey("accadded"),App.GetLabelByKey("close"));
 
                 if (islogin.Contains("Y"))//means user has signed 
                 {
@@ -192,9 +192,9 @@ namespace WaterBilling
             {
                 acoountnotaped = "'" + onlineaccno + "'";
             }
-            else if (acoountnotaped.Contains(onlineaccno))
+            else if (acoountnotaped.Contains("'" + onlineaccno + "'"))
             {
-                acoountnotaped = acoountnotaped.Replace(onlineaccno, string.Empty);
+                acoountnotaped = acoountnotaped.Replace("'" + onlineaccno + "'", "''");
             }
             else
             {
@@ -215,7 +215,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    var client = new System.Net.Http.HttpClient();
+                    using var client = new System.Net.Http.HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/AddanewAccountNo");
                     var content = new System.Net.Http.StringContent("mOnlineaccountNo=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) +
                             "&mMobileNo=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(savedmobno)) +
@@ -280,7 +280,7 @@ namespace WaterBilling
             }
             else
             {
-                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey(App.GetLabelByKey("close")));
+                await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 return;
             }
         }

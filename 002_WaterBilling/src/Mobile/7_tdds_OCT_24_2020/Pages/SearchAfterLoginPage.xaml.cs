@@ -26,7 +26,7 @@ namespace WaterBilling
                     try
                     {
 
-                    HttpClient httpClient = new HttpClient()
+                    using HttpClient httpClient = new HttpClient()
                     {
                         BaseAddress = new Uri(Method_Name + "/checkWhetherOnlineAccountNo")
                     };
@@ -120,7 +120,7 @@ namespace WaterBilling
                 try
                 {
 
-                    HttpClient httpClient = new HttpClient()
+                    using HttpClient httpClient = new HttpClient()
                     {
                         BaseAddress = new Uri(Method_Name + "/getiphdivisions")
                     };
@@ -209,7 +209,7 @@ namespace WaterBilling
                 try
                 {
 
-                    HttpClient httpClient = new HttpClient()
+                    using HttpClient httpClient = new HttpClient()
                     {
                         BaseAddress = new Uri(Method_Name + "/getiphsubdivisions")
                     };

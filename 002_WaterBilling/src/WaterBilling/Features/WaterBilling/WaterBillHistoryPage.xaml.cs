@@ -16,7 +16,7 @@ namespace WaterBilling
         {
             return new DataTemplate(() =>
             {
-                var billHistoryLayout = new StackLayout();
+                var billHistoryLayout = new Grid();
 
                 var periodOfBillTextLabel = new Label
                 {

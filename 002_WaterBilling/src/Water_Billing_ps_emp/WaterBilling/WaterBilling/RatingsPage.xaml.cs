@@ -131,7 +131,7 @@ namespace WaterBilling
             lbl_PleaseWait.Text = App.GetLabelByKey("savefeed");
             try
             {
-                var client = new System.Net.Http.HttpClient();
+                using var client = new System.Net.Http.HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/" + "savemobileappfeedback");
                 var postData = "&mobileno=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(entry_mobileno.Text)) + "&rating=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(rateing.ToString()))
                     + "&feedback_details=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(editor_complaint.Text)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey));

@@ -48,7 +48,7 @@ namespace Billing.Client.Data.Repositories.Impl
             User _c;
             try
             {
-                _c = GetOne($"select * from {tableName}");
+                _c = GetOne($"select * from {tableName} where UserName = '{Quote(username)}'");
             }
             catch (Exception ex)
             {

@@ -28,7 +28,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/searchforconsumers");
                     string postData = "M_N=" + HttpUtility.UrlEncode(App.Encrypt(M_N))
                         + "&mobileno=" + HttpUtility.UrlEncode(App.Encrypt(entry_conmobnumber.Text))
@@ -250,7 +250,7 @@ namespace WaterBilling
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/searchforconsumers");
                     string postData = "M_N=" + HttpUtility.UrlEncode(App.Encrypt("O"))
                         + "&mobileno=" + HttpUtility.UrlEncode(App.Encrypt(""))

@@ -155,7 +155,7 @@ namespace WaterBilling
             try
             {
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/ViewwaterleakageComplaintStatus");
                 string data = "mobileno=" + HttpUtility.UrlEncode(App.Encrypt(entry_mobileno.Text)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
                 StringContent queryString = new StringContent(data, Encoding.UTF8, "application/x-www-form-urlencoded");
@@ -292,7 +292,7 @@ namespace WaterBilling
             try
             {
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/ViewwaterleakageComplaintimage");
                 StringContent queryString = new StringContent("mobileno=" + HttpUtility.UrlEncode(App.Encrypt(mob)) + "&complaintno=" + HttpUtility.UrlEncode(App.Encrypt(compid)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
 
@@ -327,9 +327,9 @@ namespace WaterBilling
                                     }
                                     else
                                     {
+                                        base64Image = string.Empty;
                                         foreach (var attr in appData)
                                         {
-                                            base64Image = string.Empty;
                                             base64Image = attr["leakage_photo"].ToString();
                                         }
                                         byte[] Base64Stream = Convert.FromBase64String(base64Image);

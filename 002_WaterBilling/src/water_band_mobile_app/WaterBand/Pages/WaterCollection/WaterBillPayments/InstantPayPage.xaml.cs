@@ -20,7 +20,7 @@ namespace WaterBilling
 
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/savewaterbillcomplaint");
 
                 var content = new StringContent("&OnlineAccountno=" + HttpUtility.UrlEncode(App.Encrypt(onlineaccnoforpayment)) + "&periodofbillid=" + HttpUtility.UrlEncode(App.Encrypt(periodofbill)) + "&Complaindesp=" + HttpUtility.UrlEncode(App.Encrypt(editor_complaint.Text)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey)), Encoding.UTF8, "application/x-www-form-urlencoded");
