@@ -14,12 +14,10 @@ namespace WaterBilling
         bool isRowEven;
         List<IPHDivison> iPHDivisonslist;
         List<IPHSubDivison> iPHSubDivisonsList;
-        List<BillDetails> billDetailslist;
         List<SavedAccountList> savedAccountLst;
         List<ViewPaymentReceipt> viewPaymentReceiptslist;
         IPHDivisonDatabase DivisonDatabase = new IPHDivisonDatabase();
         IPHSubDivisonDatabase subDivisonDatabase = new IPHSubDivisonDatabase();
-        BillDetailsDatabase billDetailsDatabase = new BillDetailsDatabase();
         SavedAccountListDatabase savedAccountListDatabase = new SavedAccountListDatabase();
         ViewPaymentReceiptDatabase viewPaymentReceiptDatabase = new ViewPaymentReceiptDatabase();
         SearchedBillDetailsDatabase searchedBillDetailsDatabase = new SearchedBillDetailsDatabase();
