@@ -16,6 +16,16 @@ namespace WaterBilling.Tests
             Tap("ic_rupeelargegreen");
         }
 
+        // From the concern popup of a bill that is due: Yes, a complaint, Pay.
+        void RaiseComplaintAndPay()
+        {
+            Tap("button: Yes");
+            Tap("Enter Complaint", "Meter reading is wrong");
+            Tap("button: Pay");
+            Assert.Contains("Your complaint has been registered", LastAlert);
+            Assert.Contains(BillPage, Shown);
+        }
+
         [Fact]
         public void PaysTheCurrentBillAndBackOpensTheRating()
         {
@@ -46,11 +56,7 @@ namespace WaterBilling.Tests
         public void RaisesABillComplaintThenPaysAndTheComplaintIsInTheHistory()
         {
             FindAsGuestAndPay("HPSML0100001");
-            Tap("button: Yes");
-            Tap("Enter Complaint", "Meter reading is wrong");
-            Tap("button: Pay");
-            Assert.Contains("Your complaint has been registered", LastAlert);
-            Assert.Contains(BillPage, Shown);
+            RaiseComplaintAndPay();
             Tap("button: Back");
             Tap("button: Skip");
             Tap("ic_rupeelistgreen");
@@ -69,11 +75,7 @@ namespace WaterBilling.Tests
             SignIn("9816000002");
             Phone.Do("tab 1");
             Tap("ic_rupeelargegreen");
-            Tap("button: Yes");
-            Tap("Enter Complaint", "Meter reading is wrong");
-            Tap("button: Pay");
-            Assert.Contains("Your complaint has been registered", LastAlert);
-            Assert.Contains(BillPage, Shown);
+            RaiseComplaintAndPay();
         }
 
         [Fact]
