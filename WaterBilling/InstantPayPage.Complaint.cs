@@ -94,7 +94,7 @@ namespace WaterBilling
         }
 
 
-        private async Task<bool> checkvalidation1()
+        private async Task<bool> checkvalidationcomplaint()
         {
 
             try

@@ -48,7 +48,7 @@ namespace WaterBilling
         }
 
         int rateing;
-        private void One(object sender, EventArgs e)
+        private void rateone_Tapped(object sender, EventArgs e)
         {
             rateone.Source = "Starselected";
             ratetwo.Source = "Starunselected";
@@ -58,7 +58,7 @@ namespace WaterBilling
             rateing = 1;
         }
 
-        private void Two(object sender, EventArgs e)
+        private void ratetwo_Tapped(object sender, EventArgs e)
         {
             rateone.Source = "Starselected";
             ratetwo.Source = "Starselected";
@@ -68,7 +68,7 @@ namespace WaterBilling
             rateing = 2;
         }
 
-        private void Three(object sender, EventArgs e)
+        private void ratethree_Tapped(object sender, EventArgs e)
         {
             rateone.Source = "Starselected";
             ratetwo.Source = "Starselected";
@@ -78,7 +78,7 @@ namespace WaterBilling
             rateing = 3;
         }
 
-        private void Four(object sender, EventArgs e)
+        private void ratefour_Tapped(object sender, EventArgs e)
         {
             rateone.Source = "Starselected";
             ratetwo.Source = "Starselected";
@@ -88,7 +88,7 @@ namespace WaterBilling
             rateing = 4;
         }
 
-        private void Five(object sender, EventArgs e)
+        private void ratefive_Tapped(object sender, EventArgs e)
         {
             rateone.Source = "Starselected";
             ratetwo.Source = "Starselected";

@@ -56,7 +56,7 @@ namespace WaterBilling
             string periodofbillid = savedAccountLst.ElementAt(0).periodofbillid;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                if (await checkvalidation1())
+                if (await checkvalidationcomplaint())
                 {
                     await SaveComplaint(periodofbillid);
                     popupcomplaint.IsVisible = false;
@@ -150,7 +150,7 @@ namespace WaterBilling
             #endregion
         }
 
-        async Task<bool> checkvalidation1()
+        async Task<bool> checkvalidationcomplaint()
         {
             try
             {

@@ -34,7 +34,7 @@ namespace WaterBilling
             entry_conname.Placeholder = App.GetLabelByKey("enName");
             editor_divname.Placeholder = App.GetLabelByKey("selectjsvdiv");
             picker_subdivison.Title = App.GetLabelByKey("jsvsubdiv");
-            lblTotalRecords.Text = App.GetLabelByKey("tapdiv");
+            lbl_tapdiv.Text = App.GetLabelByKey("tapdiv");
             SearchBar_divison.Placeholder = App.GetLabelByKey("typdiv");
             popuprecordCancelbutton.Text = App.GetLabelByKey("close");
             lbl_billgenerated.Text = App.GetLabelByKey("billgenerated");
@@ -55,7 +55,7 @@ namespace WaterBilling
             savedmobno = new UserMasterDatabase().GetUserMaster("Select * from UserMaster").FirstOrDefault()?.MobileNo;
             rb_onlineaccountno.IsChecked = true;
             listView_savedaccountdetails.ItemTemplate = new DataTemplate(CreateAccountCell);
-            listView_currentaccountdetails.ItemTemplate = new DataTemplate(new dw { root = this }.LoadDataTemplate);
+            listView_currentaccountdetails.ItemTemplate = new DataTemplate(new CurrentAccountTemplateLoader { root = this }.LoadDataTemplate);
             var saved = savedAccountListDatabase.GetSavedAccountList("Select onlineaccountno from savedAccountList").Select(a => a.onlineaccountno).ToList();
             string query = "Select distinct onlineaccountno,ConsumerName,address," + string.Format(" (case when {0} =0 then billduemessage else billduemessagehi end)billduemessage,", App.Language) + "'" + App.GetLabelByKey("pay") + "' as paytext,'" + App.GetLabelByKey("bill") + "' as billtext,'" + App.GetLabelByKey("receipt") + "' as receipttext,'" + App.GetLabelByKey("History") + "' as historytext,'" + App.GetLabelByKey("Clear") + "' as delinktext,case ifnull(billduemessage,'') when ''  then 'false' else 'true' end duemessagevisibility, case billspresentforpayment when 'Y' then 'true' else 'true' end payimagevisibility , case receiptavailable  when 'Y' then 'true' else 'false' end receiptimagevisibility , case whetherpaymenthistoryavailable when 'Y' then 'true' else 'false' end historyimagevisibility, case billspresentforpayment when 'Y' then 'ic_rupeelargegreen.png' else 'ic_rupeelargegreen.png' end payimage , case receiptavailable  when 'Y' then 'ic_receiptgreen.png' else 'ic_receiptgrey.png' end receiptimage , case whetherpaymenthistoryavailable when 'Y' then 'ic_rupeelistgreen.png' else 'ic_rupeelistgrey.png' end historyimage, case billspresentforpayment when 'Y' then '#008000' else '#008000' end paytextcolor, case receiptavailable  when 'Y' then '#008000' else '#a9a9a9' end receipttextcolor , case whetherpaymenthistoryavailable when 'Y' then '#008000' else '#a9a9a9' end historytextcolor, case billspresentforpayment when 'Y' then 'true' else 'false' end downloadimagevisibility , case billspresentforpayment when 'Y' then 'downloadgreen.png' else 'downloadgrey.png' end downloadimage , case billspresentforpayment when 'Y' then '#008000' else '#a9a9a9' end downloadtextcolor from savedAccountList order by onlineaccountno asc";
             listView_savedaccountdetails.ItemsSource = savedAccountListDatabase.GetSavedAccountList(query).ToList();
@@ -108,7 +108,7 @@ namespace WaterBilling
             isRowEven = !isRowEven;
         }
 
-        private sealed partial class dw
+        private sealed partial class CurrentAccountTemplateLoader
         {
             internal SearchAfterLoginPage root;
 

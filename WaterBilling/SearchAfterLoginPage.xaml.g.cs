@@ -59,7 +59,7 @@ namespace WaterBilling {
 			PopupBtn_cancelcomplaint = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>(this, "PopupBtn_cancelcomplaint");
 			PopupBtn_raisecomplaint = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>(this, "PopupBtn_raisecomplaint");
 			popupdivison = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ContentView>(this, "popupdivison");
-			lblTotalRecords = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "lblTotalRecords");
+			lbl_tapdiv = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "lbl_tapdiv");
 			SearchBar_divison = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.SearchBar>(this, "SearchBar_divison");
 			DetailedList = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ListView>(this, "DetailedList");
 			dataTemplateSearch = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataTemplate>(this, "dataTemplateSearch");
@@ -71,7 +71,7 @@ namespace WaterBilling {
 
 	public partial class SearchAfterLoginPage : global::Xamarin.Forms.ContentPage {
 		
-		private global::Xamarin.Forms.Label lblTotalRecords;
+		private global::Xamarin.Forms.Label lbl_tapdiv;
 		
 		private global::Xamarin.Forms.ListView lstView;
 		

@@ -54,7 +54,7 @@ namespace WaterBilling
             App.sethomeclickonInstantpages();
         }
 
-        void Button_Clicked(object sender, EventArgs e)
+        void btn_back_Clicked(object sender, EventArgs e)
         {
             App.sethomeclickonInstantpages();
         }

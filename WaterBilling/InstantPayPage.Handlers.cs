@@ -452,7 +452,7 @@ namespace WaterBilling
 			var periodofbillid = savedAccountLst.ElementAt(0).periodofbillid;
 			if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 			{
-				if (await checkvalidation1())
+				if (await checkvalidationcomplaint())
 				{
 					await SaveComplaint(periodofbillid);
 					popupcomplaint.IsVisible = false;
