@@ -156,19 +156,19 @@ namespace WaterBilling
                                             }
                                             else
                                             {
-                                                SavedAccountList searchedBillDetails = new SavedAccountList();
-                                                searchedBillDetails.onlineaccountno = onlineaccountno;
-                                                searchedBillDetails.ConsumerName = ConsumerName;
-                                                searchedBillDetails.address = address;
-                                                searchedBillDetails.whetherpaymenthistoryavailable = whetherpaymenthistoryavailable;
-                                                searchedBillDetails.billspresentforpayment = billspresentforpayment;
-                                                searchedBillDetails.receiptavailable = receiptavailable;
-                                                searchedBillDetails.periodofbillid = periodofbillid;
-                                                searchedBillDetails.WhetherLinkedtomobileapp = WhetherLinkedtomobileapp;
-                                                searchedBillDetails.mobileno = mobileno;
-                                                searchedBillDetails.billduemessage = billduemessage;
-                                                searchedBillDetails.billduemessagehi = billduemessagehi;
-                                                savedAccountListDatabase.AddSavedAccountList(searchedBillDetails);
+                                                SavedAccountList savedAccount = new SavedAccountList();
+                                                savedAccount.onlineaccountno = onlineaccountno;
+                                                savedAccount.ConsumerName = ConsumerName;
+                                                savedAccount.address = address;
+                                                savedAccount.whetherpaymenthistoryavailable = whetherpaymenthistoryavailable;
+                                                savedAccount.billspresentforpayment = billspresentforpayment;
+                                                savedAccount.receiptavailable = receiptavailable;
+                                                savedAccount.periodofbillid = periodofbillid;
+                                                savedAccount.WhetherLinkedtomobileapp = WhetherLinkedtomobileapp;
+                                                savedAccount.mobileno = mobileno;
+                                                savedAccount.billduemessage = billduemessage;
+                                                savedAccount.billduemessagehi = billduemessagehi;
+                                                savedAccountListDatabase.AddSavedAccountList(savedAccount);
                                             }
 
                                             TempShowList tempShowList = new TempShowList();
@@ -325,18 +325,18 @@ namespace WaterBilling
                                             billduemessagehi = App.Decrypt(f["BillDueMessageHi"].ToString());
 
                                         }
-                                        SavedAccountList searchedBillDetails = new SavedAccountList();
-                                        searchedBillDetails.onlineaccountno = onlineaccountno;
-                                        searchedBillDetails.ConsumerName = ConsumerName;
-                                        searchedBillDetails.address = address;
-                                        searchedBillDetails.whetherpaymenthistoryavailable = whetherpaymenthistoryavailable;
-                                        searchedBillDetails.billspresentforpayment = billspresentforpayment;
-                                        searchedBillDetails.receiptavailable = receiptavailable;
-                                        searchedBillDetails.periodofbillid = periodofbillid;
-                                        searchedBillDetails.WhetherLinkedtomobileapp = WhetherLinkedtomobileapp;
-                                        searchedBillDetails.mobileno = mobileno;
-                                        searchedBillDetails.billduemessage = billduemessage;
-                                        searchedBillDetails.billduemessagehi = billduemessagehi;
+                                        SavedAccountList savedAccount = new SavedAccountList();
+                                        savedAccount.onlineaccountno = onlineaccountno;
+                                        savedAccount.ConsumerName = ConsumerName;
+                                        savedAccount.address = address;
+                                        savedAccount.whetherpaymenthistoryavailable = whetherpaymenthistoryavailable;
+                                        savedAccount.billspresentforpayment = billspresentforpayment;
+                                        savedAccount.receiptavailable = receiptavailable;
+                                        savedAccount.periodofbillid = periodofbillid;
+                                        savedAccount.WhetherLinkedtomobileapp = WhetherLinkedtomobileapp;
+                                        savedAccount.mobileno = mobileno;
+                                        savedAccount.billduemessage = billduemessage;
+                                        savedAccount.billduemessagehi = billduemessagehi;
                                         savedAccountLst = savedAccountListDatabase.GetSavedAccountList("Select * from savedAccountList where onlineaccountno ='" + EscapeSql(accno) + "'").ToList();
                                         if (savedAccountLst.Any())
                                         {

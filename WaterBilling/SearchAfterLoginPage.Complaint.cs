@@ -43,8 +43,7 @@ namespace WaterBilling
             popupcomplaint.IsVisible = true;
             string query1 = "Select onlineaccountno,ConsumerName,address,mobileno from savedAccountList where onlineaccountno='" + (onlineaccnoforpayment ?? "").Replace("'", "''") +"' ";
             savedAccountLst = savedAccountListDatabase.GetSavedAccountList(query1).ToList();
-            string conname = savedAccountLst.ElementAt(0).ConsumerName;
-            lbl_name.Text = conname;
+            lbl_name.Text = savedAccountLst.ElementAt(0).ConsumerName;
             lbl_mobile.Text = savedmobno;
             lbl_accountnumber.Text = onlineaccnoforpayment;
         }

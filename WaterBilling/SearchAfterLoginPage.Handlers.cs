@@ -111,12 +111,11 @@ namespace WaterBilling
         {
             try
             {
-                var stack = (ImageButton)sender;
-                var s = stack.CommandParameter.ToString();
-                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'";
+                var accountno = ((ImageButton)sender).CommandParameter.ToString();
+                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + accountno.Replace("'", "''") + "'";
                 savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
                 var billspayment = savedAccountLst.ElementAt(0).billspresentforpayment;
-                onlineaccnoforpayment = s;
+                onlineaccnoforpayment = accountno;
                 if (billspayment.Contains("Y"))
                 {
                     popupraiseconcern.IsVisible = true;
@@ -128,12 +127,11 @@ namespace WaterBilling
             }
             catch
             {
-                var btn = (Button)sender;
-                var s = btn.CommandParameter.ToString();
-                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'";
+                var accountno = ((Button)sender).CommandParameter.ToString();
+                string sc = "Select billspresentforpayment from savedAccountList where onlineaccountno='" + accountno.Replace("'", "''") + "'";
                 savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
                 var billspayment = savedAccountLst.ElementAt(0).billspresentforpayment;
-                onlineaccnoforpayment = s;
+                onlineaccnoforpayment = accountno;
                 if (billspayment.Contains("Y"))
                 {
                     popupraiseconcern.IsVisible = true;
@@ -152,8 +150,7 @@ namespace WaterBilling
             popupadvancepaymentyes.IsVisible = true;
             string sc = "Select onlineaccountno,ConsumerName,address,mobileno from savedAccountList where onlineaccountno='" + onlineaccnoforpayment?.Replace("'", "''") + "' ";
             savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
-            var name = savedAccountLst.ElementAt(0).ConsumerName;
-            lbl_namead.Text = name;
+            lbl_namead.Text = savedAccountLst.ElementAt(0).ConsumerName;
             lbl_mobilead.Text = savedmobno;
             lbl_accountnumberad.Text = onlineaccnoforpayment;
         }
@@ -204,21 +201,20 @@ namespace WaterBilling
         }
         async void ViewReceipt_Tapped(object sender, EventArgs e)
         {
-            var stack = (ImageButton)sender;
-            var s = stack.CommandParameter.ToString();
-            savedAccountLst = savedAccountListDatabase.GetSavedAccountList("Select periodofbillid from savedAccountList where onlineaccountno='" + s.Replace("'", "''") + "'").ToList();
+            var accountno = ((ImageButton)sender).CommandParameter.ToString();
+            savedAccountLst = savedAccountListDatabase.GetSavedAccountList("Select periodofbillid from savedAccountList where onlineaccountno='" + accountno.Replace("'", "''") + "'").ToList();
             var periodid = savedAccountLst.ElementAt(0).periodofbillid;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                await ViewPaymentReceipt(s, periodid);
+                await ViewPaymentReceipt(accountno, periodid);
             }
             else
             {
-                viewPaymentReceiptslist = viewPaymentReceiptDatabase.GetViewPaymentReceipt("Select * from ViewPaymentReceipt where OnlineAccountNumber='" + s.Replace("'", "''") + "'").ToList();
+                viewPaymentReceiptslist = viewPaymentReceiptDatabase.GetViewPaymentReceipt("Select * from ViewPaymentReceipt where OnlineAccountNumber='" + accountno.Replace("'", "''") + "'").ToList();
                 if (viewPaymentReceiptslist.Any())
                 {
 
-                    Application.Current.MainPage = new NavigationPage(new ViewPaymentReceiptpage(s))
+                    Application.Current.MainPage = new NavigationPage(new ViewPaymentReceiptpage(accountno))
                     {
                         BarBackgroundColor = Color.FromHex("#2196f3"),
                         BarTextColor = Color.WhiteSmoke
@@ -227,7 +223,7 @@ namespace WaterBilling
 
                 await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
                 if (!viewPaymentReceiptslist.Any())
-                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc")+ s, App.GetLabelByKey("close"));
+                    await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("norcfacc")+ accountno, App.GetLabelByKey("close"));
             }
 
         }
@@ -248,8 +244,8 @@ namespace WaterBilling
                     System.Net.Http.HttpResponseMessage httpresponse = await httpClient.PostAsync(httpClient.BaseAddress, stringcontent);
                     if (httpresponse.IsSuccessStatusCode)
                     {
-                        var register = await httpresponse.Content.ReadAsStringAsync();
-                        JObject json = JObject.Parse(register);
+                        var responseContent = await httpresponse.Content.ReadAsStringAsync();
+                        JObject json = JObject.Parse(responseContent);
 
                         if (json.HasValues)
                         {
@@ -258,7 +254,7 @@ namespace WaterBilling
                                 if (pair.Key == "getWaterBillPaymentReceipt")
                                 {
                                     var jarr = pair.Value;
-                                    if (register.Contains("Column1"))
+                                    if (responseContent.Contains("Column1"))
                                     {
                                         Loading_activity.IsVisible = false;
                                         await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(json["getWaterBillPaymentReceipt"][0]["Column1"].ToString()), App.GetLabelByKey("Close"));
@@ -267,19 +263,19 @@ namespace WaterBilling
                                     {
                                         viewPaymentReceiptDatabase = new ViewPaymentReceiptDatabase();
                                         viewPaymentReceiptDatabase.DeleteViewPaymentReceipt();
-                                        var viewreceiptlist = new ViewPaymentReceipt();
+                                        var viewreceipt = new ViewPaymentReceipt();
                                         foreach (var val in jarr)
                                         {
-                                            viewreceiptlist.OnlineAccountNumber = App.Decrypt(val["OnlineAccountNumber"].ToString());
-                                            viewreceiptlist.ConsumerName = App.Decrypt(val["ConsumerName"].ToString());
-                                            viewreceiptlist.ReceiptNumber = App.Decrypt(val["ReceiptNumber"].ToString());
-                                            viewreceiptlist.totalbillamount = App.Decrypt(val["totalbillamount"].ToString());
-                                            viewreceiptlist.BillPeriod = App.Decrypt(val["BillPeriod"].ToString());
-                                            viewreceiptlist.BankTransaction = App.Decrypt(val["BankTransaction"].ToString());
-                                            viewreceiptlist.DateofPayment = App.Decrypt(val["DateofPayment"].ToString());
-                                            viewreceiptlist.Amountpaid = App.Decrypt(val["Amountpaid"].ToString());
-                                            viewreceiptlist.billperiodid = billid;
-                                            viewPaymentReceiptDatabase.AddViewPaymentReceipt(viewreceiptlist);
+                                            viewreceipt.OnlineAccountNumber = App.Decrypt(val["OnlineAccountNumber"].ToString());
+                                            viewreceipt.ConsumerName = App.Decrypt(val["ConsumerName"].ToString());
+                                            viewreceipt.ReceiptNumber = App.Decrypt(val["ReceiptNumber"].ToString());
+                                            viewreceipt.totalbillamount = App.Decrypt(val["totalbillamount"].ToString());
+                                            viewreceipt.BillPeriod = App.Decrypt(val["BillPeriod"].ToString());
+                                            viewreceipt.BankTransaction = App.Decrypt(val["BankTransaction"].ToString());
+                                            viewreceipt.DateofPayment = App.Decrypt(val["DateofPayment"].ToString());
+                                            viewreceipt.Amountpaid = App.Decrypt(val["Amountpaid"].ToString());
+                                            viewreceipt.billperiodid = billid;
+                                            viewPaymentReceiptDatabase.AddViewPaymentReceipt(viewreceipt);
 
 
                                             Loading_activity.IsVisible = false;
@@ -331,10 +327,9 @@ namespace WaterBilling
 
         void History_Tapped(object sender, EventArgs e)
         {
-            var stack = (ImageButton)sender;
-            var s = stack.CommandParameter.ToString();
+            var accountno = ((ImageButton)sender).CommandParameter.ToString();
 
-            Application.Current.MainPage = new NavigationPage(new WaterBillHistoryPage(s,"N"))
+            Application.Current.MainPage = new NavigationPage(new WaterBillHistoryPage(accountno,"N"))
             {
                 BarBackgroundColor = Color.FromHex("#2196f3"),
                 BarTextColor = Color.WhiteSmoke
@@ -344,8 +339,7 @@ namespace WaterBilling
 
         async void Delete_Tapped(object sender, EventArgs e)
         {
-            var stack = (ImageButton)sender;
-            var accountno = stack.CommandParameter.ToString();
+            var accountno = ((ImageButton)sender).CommandParameter.ToString();
 
             if (await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("delacc") + accountno + App.GetLabelByKey("frmdev"), App.GetLabelByKey("yes"), App.GetLabelByKey("no")))
             {
@@ -399,9 +393,9 @@ namespace WaterBilling
                     System.Net.Http.HttpResponseMessage httpresponse = await httpClient.PostAsync(httpClient.BaseAddress, stringcontent);
                     if (httpresponse.IsSuccessStatusCode)
                     {
-                        var register = await httpresponse.Content.ReadAsStringAsync();
+                        var responseContent = await httpresponse.Content.ReadAsStringAsync();
 
-                        if (register.Contains("//tempuri"))
+                        if (responseContent.Contains("//tempuri"))
                         {
                             Loading_activity.IsVisible = false;
                             await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("errlnk"), App.GetLabelByKey("Close"));
@@ -409,7 +403,7 @@ namespace WaterBilling
                         }
                         else
                         {
-                            JObject json = JObject.Parse(register);
+                            JObject json = JObject.Parse(responseContent);
 
                             if (json.HasValues)
                             {
@@ -417,9 +411,7 @@ namespace WaterBilling
                                 {
                                     if (pair.Key == "AddanewAccountNo")
                                     {
-                                        var jarr = pair.Value;
-
-                                        foreach (var item in jarr)
+                                        foreach (var item in pair.Value)
                                         {
                                             if (App.Decrypt(item["Column1"].ToString()).Equals("Successfully Added"))
                                             {
@@ -483,10 +475,10 @@ namespace WaterBilling
         {
 
             iPHDivisonslist = DivisonDatabase.GetIPHDivison("Select * from IPHDivison where  officename !='' order by officename ASC").ToList();
-            var notesdetails = e.Item as IPHDivison;
+            var division = e.Item as IPHDivison;
 
-            editor_divname.Text = notesdetails.officename;
-            divisonid = notesdetails.officeid;
+            editor_divname.Text = division.officename;
+            divisonid = division.officeid;
             popupdivison.IsVisible = false;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
@@ -543,8 +535,7 @@ namespace WaterBilling
 
         void img_download_Clicked(object sender, EventArgs e)
         {
-            var list = (ImageButton)sender;
-            string accountnumber = list.CommandParameter.ToString();
+            string accountnumber = ((ImageButton)sender).CommandParameter.ToString();
             string sc = "Select onlineaccountno,periodofbillid from savedAccountList where onlineaccountno='" + accountnumber.Replace("'", "''") + "' ";
             savedAccountLst = savedAccountListDatabase.GetSavedAccountList(sc).ToList();
             var periodid = savedAccountLst.ElementAt(0).periodofbillid;

@@ -50,17 +50,16 @@ namespace WaterBilling
                         await DisplayAlert(GetLabelByKey("appname"), GetLabelByKey("norcf"), GetLabelByKey("Close"));
                         return;
                     }
-                    var getUserDetails = JObject.Parse(content);
-                    if (getUserDetails.HasValues)
+                    var json = JObject.Parse(content);
+                    if (json.HasValues)
                     {
-                        foreach (var users in getUserDetails)
+                        foreach (var pair in json)
                         {
-                            if (users.Key == "checkWhetherOnlineAccountNo")
+                            if (pair.Key == "checkWhetherOnlineAccountNo")
                             {
-                                var lcsclist = users.Value;
-                                foreach (JToken lcsctotal in lcsclist)
+                                foreach (JToken item in pair.Value)
                                 {
-                                    if (Decrypt(lcsctotal["Column1"].ToString()).Equals("Exists"))
+                                    if (Decrypt(item["Column1"].ToString()).Equals("Exists"))
                                     {
                                         if (accesscheck == NetworkAccess.Internet)
                                         {

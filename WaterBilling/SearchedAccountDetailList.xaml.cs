@@ -233,15 +233,14 @@ namespace WaterBilling
                             return;
                         }
 
-                        JObject response1 = JObject.Parse(responseContent);
-                        if (response1.HasValues)
+                        JObject json = JObject.Parse(responseContent);
+                        if (json.HasValues)
                         {
-                            foreach (var sp in response1)
+                            foreach (var pair in json)
                             {
-                                if (sp.Key == "AddanewAccountNo")
+                                if (pair.Key == "AddanewAccountNo")
                                 {
-                                    JToken bk = sp.Value;
-                                    foreach (JToken no in bk)
+                                    foreach (JToken item in pair.Value)
                                     {
                                         lbl_PleaseWait.Text = App.GetLabelByKey("updccdtls");
                                         await App.GetDetailsByMobileNo(savedmobno);//update from server
