@@ -52,10 +52,7 @@ namespace WaterBilling
                                     if (result.Contains("Column1"))
                                     {
                                         Loading_activity.IsVisible = false;
-                                        var sampleresult = parsed["postwterbillcomplaint"][0]["Column1"];
-                                        string result2 = App.Decrypt(sampleresult.ToString());
-
-                                        await DisplayAlert(App.GetLabelByKey("appname"), result2, App.GetLabelByKey("Close"));
+                                        await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(parsed["postwterbillcomplaint"][0]["Column1"].ToString()), App.GetLabelByKey("Close"));
                                         Application.Current.MainPage = new NavigationPage(new InstantPayPage())
                                         {
                                             BarBackgroundColor = Color.FromHex("#2196f3"),
@@ -146,11 +143,11 @@ namespace WaterBilling
 
         private void img_download_Clicked(object sender, EventArgs e)
         {
-            string onlineaccountno1 = ((ImageButton)sender).CommandParameter.ToString();
-            string perioidofdownload = "Select onlineaccountno,periodofbillid from savedAccountList where onlineaccountno='" + onlineaccountno1.Replace("'", "''") + "' ";
-            savedAccountLst = savedAccountListDatabase.GetSavedAccountList(perioidofdownload).ToList();
+            string accountno = ((ImageButton)sender).CommandParameter.ToString();
+            string query = "Select onlineaccountno,periodofbillid from savedAccountList where onlineaccountno='" + accountno.Replace("'", "''") + "' ";
+            savedAccountLst = savedAccountListDatabase.GetSavedAccountList(query).ToList();
             string perioidofbillfor = savedAccountLst.ElementAt(0).periodofbillid;
-            Launcher.OpenAsync(new Uri("https://waterportal.example/Citizen/Reports/rptWaterBillreport.aspx?" +"&PeriodId=" + perioidofbillfor + "&OnlineAccountNumber=" + onlineaccountno1 + "&cAccessID=ACCESS_ID_PLACEHOLDER&cAccessKey=ACCESS_KEY_PLACEHOLDER"));
+            Launcher.OpenAsync(new Uri("https://waterportal.example/Citizen/Reports/rptWaterBillreport.aspx?" +"&PeriodId=" + perioidofbillfor + "&OnlineAccountNumber=" + accountno + "&cAccessID=ACCESS_ID_PLACEHOLDER&cAccessKey=ACCESS_KEY_PLACEHOLDER"));
 
         }
         

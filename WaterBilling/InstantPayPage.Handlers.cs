@@ -151,8 +151,7 @@ namespace WaterBilling
 
 		async void ViewReceipt_Tapped(object sender, EventArgs e)
 		{
-			var button = (ImageButton)sender;
-			string accountno = button.CommandParameter.ToString();
+			string accountno = ((ImageButton)sender).CommandParameter.ToString();
 			string Savedquery = "Select periodofbillid from savedAccountList where onlineaccountno='" + EscapeSql(accountno) + "'";
 			savedAccountLst = savedAccountListDatabase.GetSavedAccountList(Savedquery).ToList();
 			string billid = savedAccountLst.ElementAt(0).periodofbillid;
@@ -286,8 +285,7 @@ namespace WaterBilling
 
 		async void Delete_Tapped(object sender, EventArgs e)
 		{
-			var button = (ImageButton)sender;
-			string accountno = button.CommandParameter.ToString();
+			string accountno = ((ImageButton)sender).CommandParameter.ToString();
 
 			if (await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("delacc") + accountno + App.GetLabelByKey("frmdev"), App.GetLabelByKey("yes"), App.GetLabelByKey("no")))
 			{
@@ -382,11 +380,8 @@ namespace WaterBilling
 				popupadvancepaymentyes.IsVisible = true;
 				string Savedquery = "Select onlineaccountno,ConsumerName,address,mobileno from savedAccountList where onlineaccountno='" + EscapeSql(onlineaccnoforpayment) + "' ";
 				savedAccountLst = savedAccountListDatabase.GetSavedAccountList(Savedquery).ToList();
-				var name = savedAccountLst.ElementAt(0).ConsumerName;
-				var mobile = savedAccountLst.ElementAt(0).mobileno;
-
-				lbl_namead.Text = name;
-				lbl_mobilead.Text = mobile;
+				lbl_namead.Text = savedAccountLst.ElementAt(0).ConsumerName;
+				lbl_mobilead.Text = savedAccountLst.ElementAt(0).mobileno;
 				lbl_accountnumberad.Text = onlineaccnoforpayment;
 
 			}
@@ -437,11 +432,8 @@ namespace WaterBilling
 			popupcomplaint.IsVisible = true;
 			string Savedquery = "Select onlineaccountno,ConsumerName,address,mobileno from savedAccountList where onlineaccountno='" + EscapeSql(onlineaccnoforpayment) + "' ";
 			savedAccountLst = savedAccountListDatabase.GetSavedAccountList(Savedquery).ToList();
-			var name = savedAccountLst.ElementAt(0).ConsumerName;
-			var mobile = savedAccountLst.ElementAt(0).mobileno;
-
-			lbl_name.Text = name;
-			lbl_mobile.Text = mobile;
+			lbl_name.Text = savedAccountLst.ElementAt(0).ConsumerName;
+			lbl_mobile.Text = savedAccountLst.ElementAt(0).mobileno;
 			lbl_accountnumber.Text = onlineaccnoforpayment;
 		}
 

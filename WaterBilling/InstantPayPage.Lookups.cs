@@ -45,8 +45,7 @@ namespace WaterBilling
                                     {
                                         if (x.Key == "checkWhetherOnlineAccountNo")
                                         {
-                                            var Data = x.Value;
-                                            foreach (var resp in Data)
+                                            foreach (var resp in x.Value)
                                             {
                                                 if (App.Decrypt(resp["Column1"].ToString()).Equals("Exists"))
                                                 {

@@ -138,11 +138,11 @@ namespace WaterBilling
 
                 ConvertImageToByteArray(photo.Path);
 
-                String uploadedimgpath = "";
+                String extension = "";
 
                 PhotoBase64 = System.Convert.ToBase64String(ConvertImageToByteArray(photo.Path));
 
-                uploadedimgpath = photo.Path.Substring((photo.Path.Length - 3));
+                extension = photo.Path.Substring(photo.Path.Length - 3);
 
                 image.Source = ImageSource.FromStream(() =>
                 {
@@ -150,7 +150,7 @@ namespace WaterBilling
                 });
 
                 results[0] = PhotoBase64;
-                results[1] = uploadedimgpath;
+                results[1] = extension;
                 results[2] = "Camera";
                 return results;
             }
