@@ -40,7 +40,7 @@ namespace WaterBilling
                             {
                                 if (jToken.Key == "getWaterBillPaymentReceipt")
                                 {
-                                    var yourToken = jToken.Value;
+                                    var rows = jToken.Value;
                                     if (result.Contains("Column1"))
                                     {
                                         Loading_activity.IsVisible = false;
@@ -52,7 +52,7 @@ namespace WaterBilling
                                         viewPaymentReceiptDatabase.DeleteViewPaymentReceipt();
                                         var viewpayment = new ViewPaymentReceipt();
 
-                                        foreach (var item in yourToken)
+                                        foreach (var item in rows)
                                         {
                                             viewpayment.OnlineAccountNumber = App.Decrypt(item["OnlineAccountNumber"].ToString());
                                             viewpayment.ConsumerName = App.Decrypt(item["ConsumerName"].ToString());
@@ -121,8 +121,8 @@ namespace WaterBilling
         void History_Tapped(System.Object sender, System.EventArgs e)
         {
 
-            var cnt_No = ((ImageButton)sender).CommandParameter.ToString();
-            Application.Current.MainPage = new NavigationPage(new WaterBillHistoryPage(cnt_No,"Y"))
+            var accountno = ((ImageButton)sender).CommandParameter.ToString();
+            Application.Current.MainPage = new NavigationPage(new WaterBillHistoryPage(accountno,"Y"))
             {
                 BarBackgroundColor = Color.FromHex("#2196f3"),
                 BarTextColor = Color.WhiteSmoke
@@ -186,8 +186,7 @@ namespace WaterBilling
                                 {
                                     if (jToken.Key == "AddanewAccountNo")
                                     {
-                                        var yourToken = jToken.Value;
-                                        foreach (var item in yourToken)
+                                        foreach (var item in jToken.Value)
                                         {
 
                                             var val = App.Decrypt(item["Column1"].ToString());
@@ -277,8 +276,7 @@ namespace WaterBilling
 
                 var q = "Select accountno,ConsumerName,address,mobileno from billDetails where accountno='" + onlineaccnoforpayment?.Replace("'", "''") + "' ";
                 billDetailslist = billDetailsDatabase.GetBillDetails(q).ToList();
-                string constocom = billDetailslist.ElementAt(0).ConsumerName;
-                lbl_namead.Text = constocom;
+                lbl_namead.Text = billDetailslist.ElementAt(0).ConsumerName;
                 lbl_mobilead.Text = savedmobno;
                 lbl_accountnumberad.Text = onlineaccnoforpayment;
             }
@@ -292,8 +290,7 @@ namespace WaterBilling
         async void PopupPayBtn_Clicked(System.Object sender, System.EventArgs e)
         {
 
-            var isvalid = await checkvalidationadvancepay();
-            if (isvalid)
+            if (await checkvalidationadvancepay())
             {
                 popupadvancepaymentyes.IsVisible = false;
 
@@ -330,8 +327,7 @@ namespace WaterBilling
             popupcomplaint.IsVisible = true;
             var q = "Select accountno,ConsumerName,address,mobileno from billDetails where accountno='" + onlineaccnoforpayment?.Replace("'", "''") + "' ";
             billDetailslist = billDetailsDatabase.GetBillDetails(q).ToList();
-            string constocom = billDetailslist.ElementAt(0).ConsumerName;
-            lbl_name.Text = constocom;
+            lbl_name.Text = billDetailslist.ElementAt(0).ConsumerName;
             lbl_mobile.Text = savedmobno;
             lbl_accountnumber.Text = onlineaccnoforpayment;
         }
@@ -356,8 +352,7 @@ namespace WaterBilling
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                var isvalid = await checkvalidation();
-                if (isvalid)
+                if (await checkvalidation())
                 {
                     await SaveComplaint(periodofbillid);
                     popupcomplaint.IsVisible = false;
@@ -416,8 +411,7 @@ namespace WaterBilling
                                     if (result.Contains("Column1"))
                                     {
                                         Loading_activity.IsVisible = false;
-                                        var cresult = App.Decrypt(parsed["postwterbillcomplaint"][0]["Column1"].ToString());
-                                        await DisplayAlert(App.GetLabelByKey("appname"), cresult, App.GetLabelByKey("Close"));
+                                        await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(parsed["postwterbillcomplaint"][0]["Column1"].ToString()), App.GetLabelByKey("Close"));
                                     }
                                 }
                             }

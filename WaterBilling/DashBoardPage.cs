@@ -160,8 +160,7 @@ namespace WaterBilling
 
         private async void Delete_Tapped(object sender, EventArgs e)
         {
-            var btnSender = (ImageButton)sender;
-            string accountno = btnSender.CommandParameter.ToString();
+            string accountno = ((ImageButton)sender).CommandParameter.ToString();
             if (await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("delacc") + " " + accountno + App.GetLabelByKey("frmdev"), App.GetLabelByKey("yes"), App.GetLabelByKey("no")))
             {
                 await Deleteaccountno(accountno);
@@ -178,23 +177,20 @@ namespace WaterBilling
                 {
                     using HttpClient client = new HttpClient();
                     client.BaseAddress = new Uri(App.Method_Name + "/deleteanOnlineaccountNo");
-                    string item = "mOnlineaccountNo= " + HttpUtility.UrlEncode(App.Encrypt(accno)) + "&mMobileNo= " + HttpUtility.UrlEncode(App.Encrypt(savedmobno)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
-                    string data = "mOnlineaccountNo= " + App.Encrypt(accno) + "&mMobileNo= " + App.Encrypt(savedmobno) + "&cAccessID=" + App.Encrypt(App.accessid) + "&cAccessKey=" + App.Encrypt(App.accesskey);
-                    HttpContent content = new StringContent(item, Encoding.UTF8, "application/x-www-form-urlencoded");
-                    HttpResponseMessage result1 = await client.PostAsync(client.BaseAddress, content);
-                    if (result1.IsSuccessStatusCode)
+                    string postData = "mOnlineaccountNo= " + HttpUtility.UrlEncode(App.Encrypt(accno)) + "&mMobileNo= " + HttpUtility.UrlEncode(App.Encrypt(savedmobno)) + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
+                    HttpContent content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
+                    HttpResponseMessage response = await client.PostAsync(client.BaseAddress, content);
+                    if (response.IsSuccessStatusCode)
                     {
                         string messageout = "";
-                        JObject json = JObject.Parse(await result1.Content.ReadAsStringAsync());
+                        JObject json = JObject.Parse(await response.Content.ReadAsStringAsync());
                         if (json.HasValues)
                         {
-                            foreach (var item1 in json)
+                            foreach (var pair in json)
                             {
-                                if (item1.Key == "deleteanOnlineaccountNo")
+                                if (pair.Key == "deleteanOnlineaccountNo")
                                 {
-                                    JToken jtk = item1.Value;
-
-                                    foreach (var k in jtk)
+                                    foreach (var k in pair.Value)
                                     {
                                         messageout = App.Decrypt(k["Column1"].ToString());
                                         if (messageout.Contains("Deleted Successfully"))
@@ -226,7 +222,7 @@ namespace WaterBilling
                     else
                     {
                         Loading_activity.IsVisible = false;
-                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), result1.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("Close"));
+                        await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("Close"));
                     }
 
 
@@ -263,8 +259,7 @@ namespace WaterBilling
         {
             try
             {
-                var btnSender = (ImageButton)sender;
-                string accnumber = btnSender.CommandParameter.ToString();
+                string accnumber = ((ImageButton)sender).CommandParameter.ToString();
                 string query = "Select billspresentforpayment from billDetails where accountno='" + accnumber?.Replace("'", "''") + "'";
                 billDetailslist = billDetailsDatabase.GetBillDetails(query).ToList();
                 string recbills = billDetailslist.ElementAt(0).billspresentforpayment;
@@ -280,8 +275,7 @@ namespace WaterBilling
             }
             catch
             {
-                var btnSender = (Button)sender;
-                string accnumber = btnSender.CommandParameter.ToString();
+                string accnumber = ((Button)sender).CommandParameter.ToString();
                 string query = "Select billspresentforpayment from billDetails where accountno='" + accnumber?.Replace("'", "''") + "'";
                 billDetailslist = billDetailsDatabase.GetBillDetails(query).ToList();
                 string recbills = billDetailslist.ElementAt(0).billspresentforpayment;
@@ -299,8 +293,7 @@ namespace WaterBilling
 
         private async void ViewReceipt_Tapped(object sender, EventArgs e)
         {
-            var btnSender = (ImageButton)sender;
-            string accountno = btnSender.CommandParameter.ToString();
+            string accountno = ((ImageButton)sender).CommandParameter.ToString();
             billDetailslist = billDetailsDatabase.GetBillDetails("Select periodofbillid from BillDetails where accountno='" + accountno?.Replace("'", "''") + "'").ToList();
             string periodofbillid = billDetailslist.ElementAt(0).periodofbillid;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)

@@ -32,13 +32,13 @@ namespace WaterBilling
         private void btn_downloadreceipt_Clicked(object sender, EventArgs e)
         {
 
-            var p1myg = ((Button)sender).CommandParameter;
+            var accountno = ((Button)sender).CommandParameter;
 
-            viewPaymentReceiptslist = viewPaymentReceiptDatabase.GetViewPaymentReceipt($"Select billperiodid from ViewPaymentReceipt where OnlineAccountNumber='{p1myg?.ToString().Replace("'", "''")}'").ToList();
+            viewPaymentReceiptslist = viewPaymentReceiptDatabase.GetViewPaymentReceipt($"Select billperiodid from ViewPaymentReceipt where OnlineAccountNumber='{accountno?.ToString().Replace("'", "''")}'").ToList();
 
-            string p = viewPaymentReceiptslist.ElementAt(0).billperiodid;
-            string f = @"https://billing-portal.example/Citizen/Reports/rptWaterBillReceiptM.aspx?&PeriodId=" + p + "&OnlineAccountNumber=" + p1myg + "&cAccessID=" + "ACCESS_ID_PLACEHOLDER" + "&cAccessKey=" + "ACCESS_KEY_PLACEHOLDER";
-            Application.Current.MainPage = new NavigationPage(new WebviewDownloadPage(f))
+            string billperiodid = viewPaymentReceiptslist.ElementAt(0).billperiodid;
+            string url = @"https://billing-portal.example/Citizen/Reports/rptWaterBillReceiptM.aspx?&PeriodId=" + billperiodid + "&OnlineAccountNumber=" + accountno + "&cAccessID=" + "ACCESS_ID_PLACEHOLDER" + "&cAccessKey=" + "ACCESS_KEY_PLACEHOLDER";
+            Application.Current.MainPage = new NavigationPage(new WebviewDownloadPage(url))
             {
                 BarBackgroundColor = Color.FromHex("#2196f3"),
                 BarTextColor = Color.WhiteSmoke,

@@ -70,12 +70,10 @@ namespace WaterBilling
                 try
                 {
                     using HttpClient client = new HttpClient();
-                    HttpResponseMessage result;
                         client.BaseAddress = new Uri(App.Method_Name + "/showwaterbillshistory");
-                        string r1 = "mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
-                        string h = "mOnlineaccountNo= " + App.Encrypt(accno) + "&cAccessID=" + App.Encrypt(App.accessid) + "&cAccessKey=" + App.Encrypt(App.accesskey);
-                        HttpContent content = new StringContent(r1, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
-                        result = await client.PostAsync(client.BaseAddress, content);
+                        string postData = "mOnlineaccountNo= " + System.Web.HttpUtility.UrlEncode(App.Encrypt(accno)) + "&cAccessID=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accessid)) + "&cAccessKey=" + System.Web.HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
+                        HttpContent content = new StringContent(postData, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+                        HttpResponseMessage result = await client.PostAsync(client.BaseAddress, content);
                     if (!result.IsSuccessStatusCode)
                     {
                         Loading_activity.IsVisible = false;
@@ -98,7 +96,7 @@ namespace WaterBilling
                         {
                             if (item.Key == "showwaterbillshistory")
                             {
-                                var result1 = item.Value; if (res.Contains("Column1"))
+                                var rows = item.Value; if (res.Contains("Column1"))
                                 {
                                     Loading_activity.IsVisible = false;
                                     await DisplayAlert(App.GetLabelByKey("appname"), App.Decrypt(parsed["showwaterbillshistory"][0]["Column1"].ToString()), App.GetLabelByKey("Close"));
@@ -107,21 +105,21 @@ namespace WaterBilling
                                 {
                                     billHistDatabase = new BillHistDatabase();
                                     billHistDatabase.DeleteBillhist();
-                                    Billhist add = new Billhist();
-                                    foreach (var result2 in result1)
+                                    Billhist billhist = new Billhist();
+                                    foreach (var row in rows)
                                     {
-                                        add.AccountNo = App.Decrypt(result2["AccountNo"].ToString());
-                                        add.onlineaccountno = App.Decrypt(result2["onlineaccountno"].ToString());
-                                        add.statusofbill = App.Decrypt(result2["statusofbill"].ToString());
-                                        add.duedate = App.Decrypt(result2["duedate"].ToString());
-                                        add.periodofbill = App.Decrypt(result2["periodofbill"].ToString());
-                                        add.billperiodid = App.Decrypt(result2["billperiodid"].ToString()).Replace("'", "");
-                                        add.billamount = App.Decrypt(result2["billamount"].ToString());
-                                        add.statuscode = App.Decrypt(result2["statuscode"].ToString()).Replace("'", "");
-                                        add.complaintdescription= App.Decrypt(result2["complaintdescription"].ToString());
-                                        add.complaintdate= App.Decrypt(result2["complaint_date"].ToString());
-                                        add.departmentalresponse= App.Decrypt(result2["departmental_response"].ToString());
-                                        billHistDatabase.AddBillhist(add);
+                                        billhist.AccountNo = App.Decrypt(row["AccountNo"].ToString());
+                                        billhist.onlineaccountno = App.Decrypt(row["onlineaccountno"].ToString());
+                                        billhist.statusofbill = App.Decrypt(row["statusofbill"].ToString());
+                                        billhist.duedate = App.Decrypt(row["duedate"].ToString());
+                                        billhist.periodofbill = App.Decrypt(row["periodofbill"].ToString());
+                                        billhist.billperiodid = App.Decrypt(row["billperiodid"].ToString()).Replace("'", "");
+                                        billhist.billamount = App.Decrypt(row["billamount"].ToString());
+                                        billhist.statuscode = App.Decrypt(row["statuscode"].ToString()).Replace("'", "");
+                                        billhist.complaintdescription= App.Decrypt(row["complaintdescription"].ToString());
+                                        billhist.complaintdate= App.Decrypt(row["complaint_date"].ToString());
+                                        billhist.departmentalresponse= App.Decrypt(row["departmental_response"].ToString());
+                                        billHistDatabase.AddBillhist(billhist);
                                     }
                                     Loading_activity.IsVisible = false;
                                     string query = "Select onlineaccountno,periodofbill,billperiodid,duedate,billamount,statusofbill, complaintdescription,complaintdate,departmentalresponse," +
@@ -228,7 +226,7 @@ namespace WaterBilling
                     {
                         if (item.Key == "getWaterBillPaymentReceipt")
                         {
-                            var result1 = item.Value;
+                            var rows = item.Value;
                             if (res.Contains("Column1"))
                             {
                                 Loading_activity.IsVisible = false;
@@ -238,19 +236,19 @@ namespace WaterBilling
                             {
                                 viewPaymentReceiptDatabase = new ViewPaymentReceiptDatabase();
                                    viewPaymentReceiptDatabase.DeleteViewPaymentReceipt();
-                                ViewPaymentReceipt add = new ViewPaymentReceipt();
-                                foreach (var result2 in result1)
+                                ViewPaymentReceipt receipt = new ViewPaymentReceipt();
+                                foreach (var row in rows)
                                 {
-                                    add.OnlineAccountNumber = App.Decrypt(result2["OnlineAccountNumber"].ToString());
-                                    add.ConsumerName = App.Decrypt(result2["ConsumerName"].ToString());
-                                    add.ReceiptNumber = App.Decrypt(result2["ReceiptNumber"].ToString());
-                                    add.totalbillamount = App.Decrypt(result2["totalbillamount"].ToString());
-                                    add.BillPeriod = App.Decrypt(result2["BillPeriod"].ToString());
-                                    add.BankTransaction = App.Decrypt(result2["BankTransaction"].ToString());
-                                    add.DateofPayment = App.Decrypt(result2["DateofPayment"].ToString());
-                                    add.Amountpaid= App.Decrypt(result2["Amountpaid"].ToString());
-                                    add.billperiodid = billid;
-                                    viewPaymentReceiptDatabase.AddViewPaymentReceipt(add);
+                                    receipt.OnlineAccountNumber = App.Decrypt(row["OnlineAccountNumber"].ToString());
+                                    receipt.ConsumerName = App.Decrypt(row["ConsumerName"].ToString());
+                                    receipt.ReceiptNumber = App.Decrypt(row["ReceiptNumber"].ToString());
+                                    receipt.totalbillamount = App.Decrypt(row["totalbillamount"].ToString());
+                                    receipt.BillPeriod = App.Decrypt(row["BillPeriod"].ToString());
+                                    receipt.BankTransaction = App.Decrypt(row["BankTransaction"].ToString());
+                                    receipt.DateofPayment = App.Decrypt(row["DateofPayment"].ToString());
+                                    receipt.Amountpaid= App.Decrypt(row["Amountpaid"].ToString());
+                                    receipt.billperiodid = billid;
+                                    viewPaymentReceiptDatabase.AddViewPaymentReceipt(receipt);
                                 }
                                 Loading_activity.IsVisible = false;
                                 Application.Current.MainPage = new NavigationPage(new ViewPaymentReceiptpage(accno))
