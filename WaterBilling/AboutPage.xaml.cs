@@ -22,8 +22,7 @@ namespace WaterBilling
                 lbl_callus.Text = App.GetLabelByKey("niccontactinfo");
                 lbl_helpdesk.Text = App.GetLabelByKey("Helpdesk");
                 VersionTracking.Track();
-                var version = VersionTracking.CurrentVersion;
-                lbl_versionno.Text = App.GetLabelByKey("Version")+version;
+                lbl_versionno.Text = App.GetLabelByKey("Version")+VersionTracking.CurrentVersion;
 
 
             }

@@ -44,8 +44,7 @@ namespace WaterBilling
             if (userMasterslist.Any())
             {
                 islogin = userMasterslist.ElementAt(0).islogin;
-                var mob = userMasterslist.ElementAt(0).MobileNo;
-                entry_mobileno.Text = mob;
+                entry_mobileno.Text = userMasterslist.ElementAt(0).MobileNo;
                 entry_mobileno.IsEnabled = false;
 
                 lbl_mobno.Text = App.GetLabelByKey("mobileno");
@@ -98,14 +97,14 @@ namespace WaterBilling
 
                 if (!string.IsNullOrEmpty(entry_mobileno.Text))
                 {
-                    int mobno = entry_mobileno.Text.Length;
-                    if (mobno == 0)
+                    int length = entry_mobileno.Text.Length;
+                    if (length == 0)
                     {
                         entry_mobileno.Focus();
                         await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("10digitmob"), App.GetLabelByKey("Close"));
                         return false;
                     }
-                    else if (mobno != 10)
+                    else if (length != 10)
                     {
                         entry_mobileno.Focus();
                         await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("10digitmob"), App.GetLabelByKey("Close"));
@@ -167,7 +166,7 @@ namespace WaterBilling
                             {
                                 foreach (KeyValuePair<String, JToken> obj in parsed)
                                 {
-                                    if (obj.Key.ToString() == "getoldapplicationdetails")
+                                    if (obj.Key == "getoldapplicationdetails")
                                     {
                                         var jarray = obj.Value;
 

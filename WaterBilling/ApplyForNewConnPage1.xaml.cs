@@ -62,8 +62,7 @@ namespace WaterBilling
             if (userMasterslist.Any())
             {
                 islogin = userMasterslist.ElementAt(0).islogin;
-                var mob = userMasterslist.ElementAt(0).MobileNo; // when logged in, fill the mobile number from the local user record
-                entry_Mobile.Text = mob;
+                entry_Mobile.Text = userMasterslist.ElementAt(0).MobileNo; // when logged in, fill the mobile number from the local user record
                 entry_Mobile.IsEnabled = false;
                 btn_status.IsVisible = false;
                 lbl_mobno.Text = App.GetLabelByKey("mobileno");

@@ -94,7 +94,6 @@ namespace WaterBilling
                 string S_N = applyForNewConnectionslist.ElementAt(0).S_N;
                 string po_name = applyForNewConnectionslist.ElementAt(0).po_name;
                 string tehsil_name = applyForNewConnectionslist.ElementAt(0).tehsil_name;
-                string district_code = applyForNewConnectionslist.ElementAt(0).district_code;
                 string HouseName = applyForNewConnectionslist.ElementAt(0).HouseName;
                 string Locality = applyForNewConnectionslist.ElementAt(0).Locality;
                 string ConstYear = applyForNewConnectionslist.ElementAt(0).ConstYear;

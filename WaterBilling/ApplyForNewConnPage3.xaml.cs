@@ -102,8 +102,6 @@ namespace WaterBilling
                 string ef = applyForNewConnectionslist.ElementAt(0).ExistingFitting;
                 string pc = applyForNewConnectionslist.ElementAt(0).PinCode;
                 string ca = applyForNewConnectionslist.ElementAt(0).CorrespondenceAddress;
-                string did = applyForNewConnectionslist.ElementAt(0).DivisionId;
-                string sid = applyForNewConnectionslist.ElementAt(0).SubDivid;
                 if (otp.Equals("O"))
                 {
                     rb_owner.IsChecked = true;
@@ -223,8 +221,7 @@ namespace WaterBilling
         private async void Next_Btn_Clicked(object sender, EventArgs e)
         {
 
-            bool isvali = await checkvalidation();
-            if (isvali)
+            if (await checkvalidation())
             {
                 string q = "update ApplyForNewConnection set " +
                     "OwnerOrTenant ='" + OwnerOrTenant + "'," +
@@ -351,7 +348,7 @@ namespace WaterBilling
         }
         private async Task GetIPHDivisons()
         {
-            ((ContentView)Loading_activity).IsVisible = true;
+            Loading_activity.IsVisible = true;
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchjsv");
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
@@ -385,35 +382,35 @@ namespace WaterBilling
                     }
                     else
                     {
-                        ((ContentView)Loading_activity).IsVisible = false;
+                        Loading_activity.IsVisible = false;
                         await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("close"));
                     }
                 }
                 catch (OperationCanceledException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (TimeoutException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (Exception ex)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
             }
             else
             {
                 await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
-                ((ContentView)Loading_activity).IsVisible = false;
+                Loading_activity.IsVisible = false;
             }
             iPHDivisonslist = DivisonDatabase.GetIPHDivison("Select * from IPHDivison where  officename !='' order by officename ASC").ToList();
             picker_divison.ItemsSource = iPHDivisonslist;
@@ -430,12 +427,12 @@ namespace WaterBilling
             {
                 picker_divison.SelectedIndex = 0;
             }
-            ((ContentView)Loading_activity).IsVisible = false;
+            Loading_activity.IsVisible = false;
 
         }
         private async Task GetIPHSubDivisons(string divid)
         {
-            ((ContentView)Loading_activity).IsVisible = true;
+            Loading_activity.IsVisible = true;
             lbl_PleaseWait.Text = App.GetLabelByKey("plswait") + "\n" + App.GetLabelByKey("fetchjsvsub");
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
@@ -469,35 +466,35 @@ namespace WaterBilling
                     }
                     else
                     {
-                        ((ContentView)Loading_activity).IsVisible = false;
+                        Loading_activity.IsVisible = false;
                         await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), response.StatusCode + "-" + App.GetLabelByKey("unconnect") + "\n" + App.GetLabelByKey("tryagain"), App.GetLabelByKey("close"));
                     }
                 }
                 catch (OperationCanceledException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (TimeoutException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("RequestTimeout"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (System.Net.Sockets.SocketException)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("SocketClosed"), App.GetLabelByKey("noserver"), App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
                 catch (Exception ex)
                 {
                     await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("Exception"), ex.Message, App.GetLabelByKey("close"));
-                    ((ContentView)Loading_activity).IsVisible = false;
+                    Loading_activity.IsVisible = false;
                 }
             }
             else
             {
                 await Application.Current.MainPage.DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("nointernet"), App.GetLabelByKey("close"));
-                ((ContentView)Loading_activity).IsVisible = false;
+                Loading_activity.IsVisible = false;
             }
             iPHSubDivisonsList = subDivisonDatabase.GetIPHSubDivison("Select * from IPHSubDivison order by officename ASC").ToList();
             picker_subdivison.ItemsSource = iPHSubDivisonsList;
@@ -515,7 +512,7 @@ namespace WaterBilling
             {
                 picker_subdivison.SelectedIndex = 0;
             }
-            ((ContentView)Loading_activity).IsVisible = false;
+            Loading_activity.IsVisible = false;
 
         }
     }

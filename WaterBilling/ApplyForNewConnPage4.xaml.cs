@@ -211,7 +211,7 @@ namespace WaterBilling
                         {
                             if (docnumber == 1)
                             {
-                                doc1 = App.ConvertToBase64(docstream).ToString();
+                                doc1 = App.ConvertToBase64(docstream);
                                 lbl_pdf1.IsVisible = false;
                                 btn_uploaddoc1.BackgroundColor = Color.Green;
                                 btn_uploaddoc1.TextColor = Color.White;
@@ -219,7 +219,7 @@ namespace WaterBilling
                             }
                             else if (docnumber == 2)
                             {
-                                doc2 = App.ConvertToBase64(docstream).ToString();
+                                doc2 = App.ConvertToBase64(docstream);
                                 lbl_pdf2.IsVisible = false;
                                 btn_uploaddoc2.BackgroundColor = Color.Green;
                                 btn_uploaddoc2.TextColor = Color.White;
@@ -227,7 +227,7 @@ namespace WaterBilling
                             }
                             else if (docnumber == 3)
                             {
-                                doc3 = App.ConvertToBase64(docstream).ToString();
+                                doc3 = App.ConvertToBase64(docstream);
                                 lbl_pdf3.IsVisible = false;
                                 btn_uploaddoc3.BackgroundColor = Color.Green;
                                 btn_uploaddoc3.TextColor = Color.White;
@@ -235,7 +235,7 @@ namespace WaterBilling
                             }
                             else if (docnumber == 4)
                             {
-                                doc4 = App.ConvertToBase64(docstream).ToString();
+                                doc4 = App.ConvertToBase64(docstream);
                                 lbl_pdf4.IsVisible = false;
                                 btn_uploaddoc4.BackgroundColor = Color.Green;
                                 btn_uploaddoc4.TextColor = Color.White;
@@ -337,7 +337,7 @@ namespace WaterBilling
                                             if (result.Contains("Column1"))
                                             {
                                                 var aplStatus = App.Decrypt((parsed["savenewConnectionApplicationdetails"][0]["Column1"]).ToString());
-                                                await DisplayAlert(App.GetLabelByKey("appname"),App.GetLabelByKey("savingappmsg")+aplStatus.ToString(), App.GetLabelByKey("close"));
+                                                await DisplayAlert(App.GetLabelByKey("appname"),App.GetLabelByKey("savingappmsg")+aplStatus, App.GetLabelByKey("close"));
                                                 applyForNewConnectionDatabase.UpdateCustomquery("update applyForNewConnection set formstatus = 'S' where formstatus = 'D'");
                                                 App.sethomeclickonpages();
                                             }

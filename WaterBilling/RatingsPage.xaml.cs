@@ -35,8 +35,7 @@ namespace WaterBilling
             if (userMasterslist.Any())
             {
                 islogin = userMasterslist.ElementAt(0).islogin;
-                string mobileno = userMasterslist.ElementAt(0).MobileNo;
-                entry_mobileno.Text = mobileno;
+                entry_mobileno.Text = userMasterslist.ElementAt(0).MobileNo;
                 entry_mobileno.IsEnabled = false;
                 lbl_mobno.Text = App.GetLabelByKey("mobileno");
             }

@@ -207,13 +207,13 @@ namespace WaterBilling
                                 {
                                     if (item.Key == "getiphdivisions")
                                     {
-                                        var read = item.Value;
+                                        var rows = item.Value;
                                         DivisonDatabase.DeleteIPHDivison();
                                         IPHDivison iPHDivison = new IPHDivison();
-                                        foreach (var xitem in read)
+                                        foreach (var row in rows)
                                         {
-                                            iPHDivison.officeid = App.Decrypt(xitem["officeid"].ToString());
-                                            iPHDivison.officename = App.Decrypt(xitem["officename"].ToString());
+                                            iPHDivison.officeid = App.Decrypt(row["officeid"].ToString());
+                                            iPHDivison.officename = App.Decrypt(row["officename"].ToString());
                                             DivisonDatabase.AddIPHDivison(iPHDivison);
                                         }
 
@@ -294,13 +294,13 @@ namespace WaterBilling
                                 {
                                     if (item.Key == "getiphsubdivisions")
                                     {
-                                        var read = item.Value;
+                                        var rows = item.Value;
                                         subDivisonDatabase.DeleteIPHSubDivison();
                                         IPHSubDivison iPHSubDivison = new IPHSubDivison();
-                                        foreach (var xitem in read)
+                                        foreach (var row in rows)
                                         {
-                                            iPHSubDivison.officeid = App.Decrypt(xitem["officeid"].ToString());
-                                            iPHSubDivison.officename = App.Decrypt(xitem["officename"].ToString());
+                                            iPHSubDivison.officeid = App.Decrypt(row["officeid"].ToString());
+                                            iPHSubDivison.officename = App.Decrypt(row["officename"].ToString());
                                             subDivisonDatabase.AddIPHSubDivison(iPHSubDivison);
                                         }
 
@@ -406,8 +406,7 @@ namespace WaterBilling
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("numeric")+" "+ App.GetLabelByKey("mobileno"), App.GetLabelByKey("Close"));
                     return false;
                 }
-                var mobileno = Int64.Parse(entry_mobno.Text);
-                if (mobileno < 6000000000)
+                if (Int64.Parse(entry_mobno.Text) < 6000000000)
                 {
                     await DisplayAlert(App.GetLabelByKey("appname"), App.GetLabelByKey("invalidmob"), App.GetLabelByKey("Close"));
                     return false;
@@ -488,9 +487,9 @@ namespace WaterBilling
                     return false;
                 }
             }
-            catch (Exception emptyvalidation)
+            catch (Exception ex)
             {
-                await DisplayAlert(App.GetLabelByKey("appname"), emptyvalidation.Message, App.GetLabelByKey("Close"));
+                await DisplayAlert(App.GetLabelByKey("appname"), ex.Message, App.GetLabelByKey("Close"));
                 return false;
             }
             return true;
@@ -521,7 +520,7 @@ namespace WaterBilling
                 using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(App.Method_Name + "/savewaterleakagecomplaint");
 
-                var b4encodeing = "&complaintno=" + HttpUtility.UrlEncode(App.Encrypt("0"))
+                var postData = "&complaintno=" + HttpUtility.UrlEncode(App.Encrypt("0"))
                                      + "&mobileno=" + HttpUtility.UrlEncode(App.Encrypt(entry_mobno.Text))
                                      + "&name=" + HttpUtility.UrlEncode(App.Encrypt(entry_name.Text))
                                      + "&address=" + HttpUtility.UrlEncode(App.Encrypt(editor_address.Text))
@@ -534,7 +533,7 @@ namespace WaterBilling
                                      + "&subdivisionid=" + HttpUtility.UrlEncode(App.Encrypt(subdivisonid))
                                      + "&cAccessID=" + HttpUtility.UrlEncode(App.Encrypt(App.accessid))
                                      + "&cAccessKey=" + HttpUtility.UrlEncode(App.Encrypt(App.accesskey));
-                StringContent content = new StringContent(b4encodeing, Encoding.UTF8, "application/x-www-form-urlencoded");
+                StringContent content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
 
                 //read response
                 HttpResponseMessage response = await client.PostAsync(client.BaseAddress, content);

@@ -50,8 +50,7 @@ namespace WaterBilling
             if (userMasterslist.Any())
             {
                 islogin = userMasterslist.ElementAt(0).islogin;
-                string mob = userMasterslist.ElementAt(0).MobileNo;
-                entry_mobileno.Text = mob;
+                entry_mobileno.Text = userMasterslist.ElementAt(0).MobileNo;
                 entry_mobileno.IsEnabled = false;
                 lbl_mobno.Text = App.GetLabelByKey("mobileno");
             }
@@ -66,8 +65,8 @@ namespace WaterBilling
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
 
-                string sql_getdates = "Select complaintid, description,location,complaintdate,remarks,'" + SqlText(App.GetLabelByKey("complaintidtext")) + "' as complaintidtext,'" + SqlText(App.GetLabelByKey("descriptiontext")) + "' as descriptiontext,'" + SqlText(App.GetLabelByKey("locationtext")) + "' as locationtext,'" + SqlText(App.GetLabelByKey("complaintdatetext")) + "' as complaintdatetext,'" + SqlText(App.GetLabelByKey("remarkstext")) + "' as remarkstext from ViewWaterLeakageComplaintStatus";
-                viewWaterLeakageComplaintStatuseslist = viewWaterLeakageComplaintStatusDatabase.GetViewWaterLeakageComplaintStatus(sql_getdates).ToList();
+                string sql_getcomp = "Select complaintid, description,location,complaintdate,remarks,'" + SqlText(App.GetLabelByKey("complaintidtext")) + "' as complaintidtext,'" + SqlText(App.GetLabelByKey("descriptiontext")) + "' as descriptiontext,'" + SqlText(App.GetLabelByKey("locationtext")) + "' as locationtext,'" + SqlText(App.GetLabelByKey("complaintdatetext")) + "' as complaintdatetext,'" + SqlText(App.GetLabelByKey("remarkstext")) + "' as remarkstext from ViewWaterLeakageComplaintStatus";
+                viewWaterLeakageComplaintStatuseslist = viewWaterLeakageComplaintStatusDatabase.GetViewWaterLeakageComplaintStatus(sql_getcomp).ToList();
                 if (viewWaterLeakageComplaintStatuseslist.Any())
                 {
                     listView_complaintdetails.ItemsSource = viewWaterLeakageComplaintStatuseslist;
@@ -91,8 +90,7 @@ namespace WaterBilling
         
         private async void btn_search_Clicked(object sender, EventArgs e)
         {
-            bool answer = await checkvalidation();
-            if (answer)
+            if (await checkvalidation())
             {
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
@@ -332,9 +330,9 @@ namespace WaterBilling
                                         {
                                             base64Image = attr["leakage_photo"].ToString();
                                         }
-                                        byte[] Base64Stream = Convert.FromBase64String(base64Image);
+                                        byte[] imageBytes = Convert.FromBase64String(base64Image);
   
-                                        img_popupimage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Base64Stream));
+                                        img_popupimage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
 
                                         btn_popupimageCancel.Text = App.GetLabelByKey("Close");
                                         popupimage.IsVisible = true;

@@ -17,59 +17,59 @@ namespace Billing.Client.Data.Repositories.Impl
 
         public User GetByUserName(string username)
         {
-            User _c;
+            User user;
             try
             {
-                _c = GetOne($"select * from {tableName} where UserName = '{Quote(username)}'");
+                user = GetOne($"select * from {tableName} where UserName = '{Quote(username)}'");
             }
             catch (Exception ex)
             {
-                _c = null;
+                user = null;
             }
 
-            return _c;
+            return user;
         }
         public User GetByUserByUserId(string UserId)
         {
-            User _c;
+            User user;
             try
             {
-                _c = GetOne($"select * from User where Id = '{Quote(UserId)}'");
+                user = GetOne($"select * from User where Id = '{Quote(UserId)}'");
             }
             catch (Exception ex)
             {
-                _c = null;
+                user = null;
             }
 
-            return _c;
+            return user;
         }
         public User GetByForgotPasswordUserName(string username)
         {
-            User _c;
+            User user;
             try
             {
-                _c = GetOne($"select * from {tableName} where UserName = '{Quote(username)}'");
+                user = GetOne($"select * from {tableName} where UserName = '{Quote(username)}'");
             }
             catch (Exception ex)
             {
-                _c = null;
+                user = null;
             }
 
-            return _c;
+            return user;
         }
         public bool DeleteByUserName(string username)
         {
-            bool _c;
+            bool deleted;
             try
             {
-                _c = Delete($"DELETE from {tableName} where Username = '{Quote(username)}'");
+                deleted = Delete($"DELETE from {tableName} where Username = '{Quote(username)}'");
             }
             catch (Exception ex)
             {
-                _c = false;
+                deleted = false;
             }
 
-            return _c;
+            return deleted;
         }
     }
 }
